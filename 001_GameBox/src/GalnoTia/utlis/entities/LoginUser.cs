@@ -1,0 +1,124 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using GalnoTia.Utils;
+using GameBox.Utils;
+using System;
+using System.Collections.Generic;
+using System.IO;
+namespace GalnoTia.utlis.entities
+{
+  public class LoginUser
+  {
+    public string token;
+    public string username;
+    public string pwd;
+    public string remember;
+    public string automatic;
+    public string uid;
+    public string type;
+    public bool isMain = false;
+
+    public LoginUser(string json, bool isMain)
+    {
+      JObject json2 = JObject.Parse(json);
+      token = (string)json2["token"];
+      token = System.Text.Encoding.Default.GetString(Convert.FromBase64String(token));
+      username = (string)json2["username"];
+      username = System.Text.Encoding.Default.GetString(Convert.FromBase64String(username));
+      pwd = (string)json2["pwd"];
+      pwd = System.Text.Encoding.Default.GetString(Convert.FromBase64String(pwd));
+      remember = json2.ContainsKey("remember") ? (string)json2["remember"] : "";
+      remember = System.Text.Encoding.Default.GetString(Convert.FromBase64String(remember));
+      automatic = json2.ContainsKey("automatic") ? (string)json2["automatic"] : "";
+      automatic = System.Text.Encoding.Default.GetString(Convert.FromBase64String(automatic));
+      uid = json2.ContainsKey("uid") ? (string)json2["uid"] : "";
+      if (uid != "")
+      {
+        uid = System.Text.Encoding.Default.GetString(Convert.FromBase64String(uid));
+      }
+      type = (string)json2["type"];
+      type = System.Text.Encoding.Default.GetString(Convert.FromBase64String(type));
+      this.isMain = isMain;
+    }
+
+    public LoginUser(JObject data)
+    {
+      token = (string)data["token"];
+      token = System.Text.Encoding.Default.GetString(Convert.FromBase64String(token));
+      username = (string)data["username"];
+      username = System.Text.Encoding.Default.GetString(Convert.FromBase64String(username));
+      pwd = (string)data["pwd"];
+      pwd = System.Text.Encoding.Default.GetString(Convert.FromBase64String(pwd));
+      remember = data.ContainsKey("remember") ? (string)data["remember"] : "";
+      remember = System.Text.Encoding.Default.GetString(Convert.FromBase64String(remember));
+      automatic = data.ContainsKey("automatic") ? (string)data["automatic"] : "";
+      automatic = System.Text.Encoding.Default.GetString(Convert.FromBase64String(automatic));
+      uid = data.ContainsKey("uid") ? (string)data["uid"] : "";
+      if (uid != "")
+      {
+        uid = System.Text.Encoding.Default.GetString(Convert.FromBase64String(uid));
+      }
+      type = (string)data["type"];
+      type = System.Text.Encoding.Default.GetString(Convert.FromBase64String(type));
+      isMain = (bool)data["isMain"];
+
+      if (type == "oas")
+      {
+        JObject user = new JObject();
+        user["type"] = (string)data["type"];
+        user["username"] = (string)data["username"];
+        if (remember == "true")
+        {
+          user["pwd"] = (string)data["pwd"];
+        }
+        user["remember"] = (string)data["remember"];
+        user["automatic"] = (string)data["automatic"];
+
+        string path = GameGlobal.share.gameConfig.loginUserCachePath();
+        if (!File.Exists(path))
+        {
+          string dirPath = Path.GetDirectoryName(path);
+          if (!Directory.Exists(dirPath))
+          {
+            Directory.CreateDirectory(dirPath);
+          }
+          FileStream fs = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
+          fs.Close();
+        }
+        List<JObject> loginArray = null;
+        string json = File.ReadAllText(path);
+        if (json.Length > 0)
+        {
+          string json2 = File.ReadAllText(path);
+          json2 = AESHelper.AesDecrypt(json2, GameGlobal.share.gameConfig.userSecretKey);
+          loginArray = JsonConvert.DeserializeObject<List<JObject>>(json2);
+        }
+
+        if (loginArray == null)
+        {
+          loginArray = new List<JObject>();
+          loginArray.Add(user);
+        }
+        else
+        {
+          List<JObject> newLoginArray = new List<JObject>();
+          foreach (var item in loginArray)
+          {
+            string _username = (string)item["username"];
+            _username = System.Text.Encoding.Default.GetString(Convert.FromBase64String(_username));
+            if (_username != username)
+            {
+              newLoginArray.Add(item);
+            }
+          }
+          newLoginArray.Insert(0, user);
+          loginArray = newLoginArray;
+        }
+
+        string _json = JsonConvert.SerializeObject(loginArray);
+        _json = AESHelper.AesEncrypt(_json, GameGlobal.share.gameConfig.userSecretKey);
+        File.WriteAllText(path, _json);
+      }
+    }
+  }
+}

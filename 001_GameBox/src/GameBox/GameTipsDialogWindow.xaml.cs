@@ -1,0 +1,32 @@
+using GameBox.Utils;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace GameBox
+{
+    public partial class GameTipsDialogWindow : Window
+    {
+        public FinishDelegate finishDelegate;
+
+        public GameTipsDialogWindow(string mssage, FinishDelegate func = null)
+        {
+            InitializeComponent();
+            this.finishDelegate = func;
+            GameResource.autoDirection(this);
+            this.contentTextBlock.Text = mssage;
+        }
+
+        private void dialogButtonClick(object sender, RoutedEventArgs e)
+        {
+            if (sender == confirmButton)
+            {
+                if (finishDelegate != null)
+                    finishDelegate();
+            }
+            Close();
+        }
+
+        public delegate void FinishDelegate();
+
+    }
+}
