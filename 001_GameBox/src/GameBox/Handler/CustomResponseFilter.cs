@@ -14,9 +14,12 @@ namespace GameBox.Handler
     {
         public event Action<string> FacebookLoginComplete;
 
-        /// <summary>The OAuth dialog redirects with access_token=…; graphql answers "access_token":"…".</summary>
-        private static readonly Regex oauthToken = new Regex(@"access_token=(\w+)");
-        private static readonly Regex graphqlToken = new Regex(@"\\?""access_token\\?""\s*:\s*\\?""(\w+)");
+        /// <summary>
+        /// The OAuth dialog redirects with access_token=…; graphql answers "access_token":"…". A
+        /// token counts once the character after it has arrived.
+        /// </summary>
+        private static readonly Regex oauthToken = new Regex(@"access_token=(\w+)(?=\W)");
+        private static readonly Regex graphqlToken = new Regex(@"\\?""access_token\\?""\s*:\s*\\?""(\w+)(?=\W)");
 
         private readonly Regex tokenPattern;
         private readonly MemoryStream received = new MemoryStream();

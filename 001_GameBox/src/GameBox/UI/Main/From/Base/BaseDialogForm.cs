@@ -1,0 +1,118 @@
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using GameBox.UI.Custom;
+
+namespace GameBox.UI.Main.From.Base
+{
+    /// <summary>
+    /// 对话框外框：30 px 标题栏（图标、标题、关闭按钮），拖动标题栏移动对话框
+    /// </summary>
+    public class BaseDialogForm : BaseForm
+    {
+        protected Panel navigationPanel;
+        protected PictureBox naviBckgroundPictureBox;
+        protected PictureBox titlePictureBox;
+        protected Label titleLabel;
+        protected GameButton naviCloseButton;
+
+        public BaseDialogForm()
+        {
+            InitializeComponent();
+        }
+
+        private void naviCloseButton_MouseClick(object sender, MouseEventArgs e)
+        {
+            Close();
+        }
+
+        private void navigation_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left) return;
+            ReleaseCapture();
+            SendMessage(Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+        }
+
+        private void InitializeComponent()
+        {
+            this.navigationPanel = new Panel();
+            this.naviBckgroundPictureBox = new PictureBox();
+            this.titlePictureBox = new PictureBox();
+            this.titleLabel = new Label();
+            this.naviCloseButton = new GameButton();
+            this.navigationPanel.SuspendLayout();
+            ((ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
+            this.naviBckgroundPictureBox.SuspendLayout();
+            ((ISupportInitialize)(this.titlePictureBox)).BeginInit();
+            this.SuspendLayout();
+            //
+            // navigationPanel
+            //
+            this.navigationPanel.Controls.Add(this.naviBckgroundPictureBox);
+            this.navigationPanel.Dock = DockStyle.Top;
+            this.navigationPanel.Location = new Point(0, 0);
+            this.navigationPanel.Name = "navigationPanel";
+            this.navigationPanel.Size = new Size(398, 30);
+            //
+            // naviBckgroundPictureBox
+            //
+            this.naviBckgroundPictureBox.BackgroundImage = Properties.Resources.dialog_navi_background;
+            this.naviBckgroundPictureBox.BackgroundImageLayout = ImageLayout.Stretch;
+            this.naviBckgroundPictureBox.Controls.Add(this.titlePictureBox);
+            this.naviBckgroundPictureBox.Controls.Add(this.titleLabel);
+            this.naviBckgroundPictureBox.Controls.Add(this.naviCloseButton);
+            this.naviBckgroundPictureBox.Dock = DockStyle.Fill;
+            this.naviBckgroundPictureBox.Location = new Point(0, 0);
+            this.naviBckgroundPictureBox.Name = "naviBckgroundPictureBox";
+            this.naviBckgroundPictureBox.Size = new Size(398, 30);
+            this.naviBckgroundPictureBox.MouseDown += new MouseEventHandler(this.navigation_MouseDown);
+            //
+            // titlePictureBox
+            //
+            this.titlePictureBox.BackColor = Color.Transparent;
+            this.titlePictureBox.BackgroundImageLayout = ImageLayout.Stretch;
+            this.titlePictureBox.Location = new Point(10, 7);
+            this.titlePictureBox.Name = "titlePictureBox";
+            this.titlePictureBox.Size = new Size(16, 16);
+            //
+            // titleLabel
+            //
+            this.titleLabel.AutoSize = true;
+            this.titleLabel.BackColor = Color.Transparent;
+            this.titleLabel.Font = new Font("Microsoft YaHei UI", 10F);
+            this.titleLabel.ForeColor = Color.White;
+            this.titleLabel.Location = new Point(32, 5);
+            this.titleLabel.Name = "titleLabel";
+            this.titleLabel.Size = new Size(36, 20);
+            this.titleLabel.MouseDown += new MouseEventHandler(this.navigation_MouseDown);
+            //
+            // naviCloseButton
+            //
+            this.naviCloseButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.naviCloseButton.BackColor = Color.Transparent;
+            this.naviCloseButton.font = null;
+            this.naviCloseButton.Location = new Point(368, 0);
+            this.naviCloseButton.Name = "naviCloseButton";
+            this.naviCloseButton.normalImage = Properties.Resources.navi_close_normal;
+            this.naviCloseButton.overImage = Properties.Resources.navi_close_enter;
+            this.naviCloseButton.pressImage = Properties.Resources.navi_close_press;
+            this.naviCloseButton.Size = new Size(30, 30);
+            this.naviCloseButton.title = null;
+            this.naviCloseButton.titleColor = Color.White;
+            this.naviCloseButton.MouseClick += new MouseEventHandler(this.naviCloseButton_MouseClick);
+            //
+            // BaseDialogForm
+            //
+            this.AutoScaleMode = AutoScaleMode.None;
+            this.ClientSize = new Size(398, 228);
+            this.Controls.Add(this.navigationPanel);
+            this.Name = "BaseDialogForm";
+            this.navigationPanel.ResumeLayout(false);
+            ((ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
+            this.naviBckgroundPictureBox.ResumeLayout(false);
+            this.naviBckgroundPictureBox.PerformLayout();
+            ((ISupportInitialize)(this.titlePictureBox)).EndInit();
+            this.ResumeLayout(false);
+        }
+    }
+}

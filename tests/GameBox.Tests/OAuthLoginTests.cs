@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using GalnoTia.Utils;
+using Xunit;
+
+namespace GameBox.Tests
+{
+    /// <summary>
+    /// The Facebook login's loopback OAuth: the auth page, in the system browser, calls back
+    /// OAuthLoopbackServer's redirect URI; the test plays that browser.
+    /// </summary>
+    public class OAuthLoginTests : IDisposable
+    {
+        private readonly OAuthLoopbackServer server = new OAuthLoopbackServer();
+
+        public void Dispose()
+        {
+            server.Dispose();
+        }
+
+        private static string get(string url, HttpStatusCode expected)
+        {
+            HttpWebResponse response;
+            try { response = (HttpWebResponse)WebRequest.Create(url).GetResponse(); }
+            catch (WebException e) { response = (HttpWebResponse)e.Response; }
+            using (response)
+            {
+                Assert.Equal(expected, response.StatusCode);
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void TokenOnTheCallbackReachesTheCaller()
+        {
+            server.Start();
+            Assert.Equal("http://127.0.0.1:" + server.Port + "/auth", server.RedirectUri);
+            Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(10);
+
+            Assert.Contains("Authorization Successful", get(server.RedirectUri + "?t=EAAB123&state=s", HttpStatusCode.OK));
+            Assert.True(result.Result.Success);
+            Assert.Equal("EAAB123", result.Result.Token);
+            Assert.Equal("s", result.Result.AllParameters["state"]);
+        }
+
+        [Fact]
+        public void ErrorAnswersTheErrorPageAndHandsOnNoToken()
+        {
+            server.Start();
+            Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(10);
+
+            string page = get(server.RedirectUri + "?error=access_denied&error_description=" + Uri.EscapeDataString("<User denied>"), HttpStatusCode.BadRequest);
+            Assert.Contains("&lt;User denied&gt;", page);
+            Assert.False(result.Result.Success);
+            Assert.Null(result.Result.Token);
+        }
+
+        [Fact]
+        public void AnotherPathAnswers404AndKeepsWaiting()
+        {
+            server.Start();
+            Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(1);
+
+            get("http://127.0.0.1:" + server.Port + "/favicon.ico?t=x", HttpStatusCode.NotFound);
+            Assert.Null(result.Result);
+            get(server.RedirectUri + "?code=c1", HttpStatusCode.OK);
+        }
+
+        [Fact]
+        public void NoSystemBrowserStopsTheLoginAndHandsOnNothing()
+        {
+            bool called = false;
+            OAuthHelper.StartOAuthLogin("no-such-browser-page", token => called = true);
+            Assert.False(OAuthHelper.IsRunning);
+            Assert.Null(OAuthHelper.CurrentRedirectUri);
+            Assert.False(called);
+        }
+    }
+}
