@@ -300,13 +300,14 @@ internal class LForm : Form
 
     public void Nav(string k)
     {
-        if (k == "site") { Open("https://game-portal.example/"); return; }
+        if (k == "site") { Open(Portal + "/"); return; }
         cur = k;
         foreach (var kv in pages) kv.Value.Visible = kv.Key == k;
         if (pages.ContainsKey(k) && pages[k] is SetPage) ((SetPage)pages[k]).Load_();
         Invalidate();
     }
     public static void Open(string u) { try { Process.Start(u); } catch { } }
+    public static string Portal { get { return Environment.GetEnvironmentVariable("LEGEND_PORTAL") ?? "https://game-portal.example"; } }
 
     // ---------- ตั้งค่า ----------
     public string ReadIni() { try { return File.Exists(iniPath) ? File.ReadAllText(iniPath) : ""; } catch { return ""; } }
@@ -538,7 +539,7 @@ internal class LForm : Form
             if (!mir.EndsWith("/")) mir += "/";
             if (mir + file != url) list.Add(new[] { mir + file, "2" });
         }
-        list.Add(new[] { "https://game-portal.example/godot/chibi_pc2/" + file + "?direct=1", "4" });
+        list.Add(new[] { Portal + "/godot/chibi_pc2/" + file + "?direct=1", "4" });
         return list;
     }
     bool Fetch(string url, string path, long size, string md5, int tries, Action<long> prog)
@@ -640,14 +641,14 @@ internal class LForm : Form
             CleanOld();
             Directory.CreateDirectory(cdir);
             St("กำลังตรวจสอบอัปเดต...", -1);
-            object lj = GetJson(Environment.GetEnvironmentVariable("LEGEND_LJ") ?? "https://game-portal.example/godot/chibi_pc2/launcher.json");
+            object lj = GetJson(Environment.GetEnvironmentVariable("LEGEND_LJ") ?? Portal + "/godot/chibi_pc2/launcher.json");
             if (lj is IDictionary<string, object>)
             {
                 if (SelfUpdate(lj)) return;
                 ReadNews(lj);
             }
             if (Environment.GetEnvironmentVariable("LEGEND_NOPATCH") == "1") { Ready("พร้อมเล่น (ทดสอบ · ไม่ตรวจแพตช์)"); return; }
-            object info = GetJson("https://game-portal.example/godot/chibi_pc2/version.json");
+            object info = GetJson(Portal + "/godot/chibi_pc2/version.json");
             if (!(info is IDictionary<string, object>)) { Ready("ออฟไลน์ · เข้าเกมด้วยเวอร์ชันในเครื่อง"); return; }
             latest = I(info, "latest", I(info, "build", 0));
             for (int attempt = 0; attempt < 2; attempt++)

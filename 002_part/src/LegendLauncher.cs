@@ -137,7 +137,7 @@ class RegPage : Page
             bool ok = false; string res = "สมัครไม่สำเร็จ ลองใหม่อีกครั้ง";
             try
             {
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create("https://game-portal.example/godot/api/register");
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(LForm.Portal + "/godot/api/register");
                 req.Method = "POST"; req.ContentType = "application/json"; req.UserAgent = "LegendLauncher/2.0"; req.Timeout = 15000;
                 req.Headers["X-Game-Build"] = (f.latest > 0 ? f.latest : 9999).ToString();
                 byte[] body = Encoding.UTF8.GetBytes(new JavaScriptSerializer().Serialize(
