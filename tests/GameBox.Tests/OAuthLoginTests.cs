@@ -33,38 +33,40 @@ namespace GameBox.Tests
         }
 
         [Fact]
-        public void TokenOnTheCallbackReachesTheCaller()
+        public async Task TokenOnTheCallbackReachesTheCaller()
         {
             server.Start();
             Assert.Equal("http://127.0.0.1:" + server.Port + "/auth", server.RedirectUri);
             Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(10);
 
             Assert.Contains("Authorization Successful", get(server.RedirectUri + "?t=EAAB123&state=s", HttpStatusCode.OK));
-            Assert.True(result.Result.Success);
-            Assert.Equal("EAAB123", result.Result.Token);
-            Assert.Equal("s", result.Result.AllParameters["state"]);
+            OAuthLoopbackServer.OAuthResult callback = await result;
+            Assert.True(callback.Success);
+            Assert.Equal("EAAB123", callback.Token);
+            Assert.Equal("s", callback.AllParameters["state"]);
         }
 
         [Fact]
-        public void ErrorAnswersTheErrorPageAndHandsOnNoToken()
+        public async Task ErrorAnswersTheErrorPageAndHandsOnNoToken()
         {
             server.Start();
             Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(10);
 
             string page = get(server.RedirectUri + "?error=access_denied&error_description=" + Uri.EscapeDataString("<User denied>"), HttpStatusCode.BadRequest);
             Assert.Contains("&lt;User denied&gt;", page);
-            Assert.False(result.Result.Success);
-            Assert.Null(result.Result.Token);
+            OAuthLoopbackServer.OAuthResult callback = await result;
+            Assert.False(callback.Success);
+            Assert.Null(callback.Token);
         }
 
         [Fact]
-        public void AnotherPathAnswers404AndKeepsWaiting()
+        public async Task AnotherPathAnswers404AndKeepsWaiting()
         {
             server.Start();
             Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(1);
 
             get("http://127.0.0.1:" + server.Port + "/favicon.ico?t=x", HttpStatusCode.NotFound);
-            Assert.Null(result.Result);
+            Assert.Null(await result);
             get(server.RedirectUri + "?code=c1", HttpStatusCode.OK);
         }
 

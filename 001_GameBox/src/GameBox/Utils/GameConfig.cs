@@ -22,7 +22,7 @@ namespace GameBox.Utils
         public string copyright;
         public string aboutImageName;
         [JsonProperty("officialHost")]
-        private string official;
+        private string official = null;
 
         public static GameConfig readConfig(string gameId)
         {
