@@ -208,20 +208,16 @@ namespace CefSharp
     {
         private static readonly RequestContext global = new RequestContext();
 
-        public static bool IsInitialized { get; private set; }
-
         public static CefSettings Settings { get; private set; }
 
         public static bool Initialize(CefSettings settings)
         {
             Settings = settings;
-            IsInitialized = true;
             return true;
         }
 
         public static void Shutdown()
         {
-            IsInitialized = false;
         }
 
         public static IRequestContext GetGlobalRequestContext()

@@ -28,6 +28,14 @@ namespace GameBox.UI.Main.From
         [DllImport("user32.dll")]
         public static extern bool SendMessage(IntPtr hwnd, int wMsg, int wParam, int lParam);
 
+        /// <summary>Drags the window by the bar that was pressed with the left button.</summary>
+        protected void navigation_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left) return;
+            ReleaseCapture();
+            SendMessage(Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+        }
+
         ///<summary>
         ///必需的设计器变量。
         ///</summary>

@@ -109,13 +109,6 @@ namespace GameBox.From
             form.ShowDialog();
         }
 
-        private void navigation_MouseDown(object sender, MouseEventArgs e)
-        {
-            if (e.Button != MouseButtons.Left) return;
-            ReleaseCapture();
-            SendMessage(Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
-        }
-
         /// <summary>
         /// 新开一个空标签，在多账户窗口中为它登录
         /// </summary>

@@ -26,13 +26,6 @@ namespace GameBox.UI.Main.From.Base
             Close();
         }
 
-        private void navigation_MouseDown(object sender, MouseEventArgs e)
-        {
-            if (e.Button != MouseButtons.Left) return;
-            ReleaseCapture();
-            SendMessage(Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
-        }
-
         private void InitializeComponent()
         {
             this.navigationPanel = new Panel();
