@@ -169,7 +169,7 @@ internal class LForm : Form
         using (var lg = new LinearGradientBrush(new Rectangle(28, 22, 260, 40), Color.FromArgb(255, 245, 205), Color.FromArgb(214, 160, 60), 90))
         {
             Glow(g, "LEGEND", f, lg, 30, 18, Color.FromArgb(28, 255, 170, 60), 3);
-            Glow(g, "ONLINE", new Font("Georgia", 11, FontStyle.Bold), new SolidBrush(T.GOLD), 34, 56, Color.FromArgb(30, 255, 170, 60), 2);
+            using (var of = new Font("Georgia", 11, FontStyle.Bold)) using (var ob = new SolidBrush(T.GOLD)) Glow(g, "ONLINE", of, ob, 34, 56, Color.FromArgb(30, 255, 170, 60), 2);
         }
         using (var p = new Pen(Color.FromArgb(160, T.GOLD), 1)) g.DrawLine(p, 104, 64, 220, 64);
         Diamond(g, new Point(225, 64), 4);
@@ -182,16 +182,17 @@ internal class LForm : Form
             {
                 using (var lg = new LinearGradientBrush(new Rectangle(r.X, r.Bottom - 4, r.Width, 3), Color.FromArgb(0, T.GOLD2), T.GOLD2, 0f))
                 { var bl = new Blend(); bl.Factors = new[] { 0f, 1f, 0f }; bl.Positions = new[] { 0f, 0.5f, 1f }; lg.Blend = bl; g.FillRectangle(lg, r.X, r.Bottom - 4, r.Width, 3); }
-                Glow(g, n[1], f, new SolidBrush(T.GOLD2), tx, ty, Color.FromArgb(26, 255, 190, 80), 3);
+                using (var b = new SolidBrush(T.GOLD2)) Glow(g, n[1], f, b, tx, ty, Color.FromArgb(26, 255, 190, 80), 3);
             }
-            else g.DrawString(n[1], f, new SolidBrush(h ? Color.White : Color.FromArgb(200, 210, 215, 228)), tx, ty);
+            else using (var b = new SolidBrush(h ? Color.White : Color.FromArgb(200, 210, 215, 228))) g.DrawString(n[1], f, b, tx, ty);
+            f.Dispose();
         }
         WinBtn(g, BMIN, "min"); WinBtn(g, BCLOSE, "close");
         if (cur == "home") PaintHome(g);
 
         int bx = 40, by = WH - 52, bw = START.X - 80, bh = 10;
-        g.DrawString(stText, T.F(11, FontStyle.Bold), Brushes.White, bx, WH - 92);
-        if (stPct >= 0) { string pct = ((int)Math.Round(stPct * 100)) + "%"; SizeF sz = g.MeasureString(pct, T.F(12, FontStyle.Bold)); g.DrawString(pct, T.F(12, FontStyle.Bold), new SolidBrush(T.GOLD2), bx + bw - sz.Width, WH - 93); }
+        using (var f = T.F(11, FontStyle.Bold)) g.DrawString(stText, f, Brushes.White, bx, WH - 92);
+        if (stPct >= 0) { string pct = ((int)Math.Round(stPct * 100)) + "%"; using (var f = T.F(12, FontStyle.Bold)) using (var b = new SolidBrush(T.GOLD2)) { SizeF sz = g.MeasureString(pct, f); g.DrawString(pct, f, b, bx + bw - sz.Width, WH - 93); } }
         using (var b = new SolidBrush(Color.FromArgb(200, 8, 8, 14))) g.FillRectangle(b, bx, by, bw, bh);
         using (var p = new Pen(Color.FromArgb(150, 160, 120, 50))) g.DrawRectangle(p, bx, by, bw, bh);
         int fx = bx + 1, fw = (int)((bw - 2) * Math.Max(0, stPct));
@@ -202,7 +203,7 @@ internal class LForm : Form
             using (var b = new SolidBrush(Color.FromArgb(70, 255, 200, 90))) g.FillEllipse(b, fx + fw - 14, by - 9, 28, 28);
             using (var b = new SolidBrush(Color.FromArgb(220, 255, 245, 210))) g.FillEllipse(b, fx + fw - 4, by + 1, 8, 8);
         }
-        g.DrawString("อัปเดตและเตรียมเกมให้ครบในหน้านี้ เข้าเกมแล้วเล่นได้ทันที · ตัวเปิดเกม v" + typeof(P).Assembly.GetName().Version.ToString(2), T.F(8.5f), new SolidBrush(Color.FromArgb(140, 160, 168, 186)), bx, WH - 34);
+        using (var f = T.F(8.5f)) using (var b = new SolidBrush(Color.FromArgb(140, 160, 168, 186))) g.DrawString("อัปเดตและเตรียมเกมให้ครบในหน้านี้ เข้าเกมแล้วเล่นได้ทันที · ตัวเปิดเกม v" + typeof(P).Assembly.GetName().Version.ToString(2), f, b, bx, WH - 34);
         PaintStart(g);
     }
 
@@ -248,8 +249,8 @@ internal class LForm : Form
         using (var f = T.F(20, FontStyle.Bold))
         {
             SizeF sz = g.MeasureString(startText, f); float tx = r.X + (r.Width - sz.Width) / 2, ty = r.Y + (r.Height - sz.Height) / 2;
-            if (en) g.DrawString(startText, f, new SolidBrush(Color.FromArgb(120, 255, 250, 220)), tx, ty + 1);
-            g.DrawString(startText, f, new SolidBrush(en ? Color.FromArgb(48, 26, 2) : Color.FromArgb(170, 170, 180)), tx, ty);
+            if (en) using (var b = new SolidBrush(Color.FromArgb(120, 255, 250, 220))) g.DrawString(startText, f, b, tx, ty + 1);
+            using (var b = new SolidBrush(en ? Color.FromArgb(48, 26, 2) : Color.FromArgb(170, 170, 180))) g.DrawString(startText, f, b, tx, ty);
         }
     }
 
@@ -258,7 +259,7 @@ internal class LForm : Form
         using (var f = T.F(36, FontStyle.Bold))
         using (var lg = new LinearGradientBrush(new Rectangle(36, 250, 600, 60), Color.FromArgb(255, 248, 215), Color.FromArgb(222, 168, 70), 90))
             Glow(g, "ศึกบอสโลกเริ่มแล้ว", f, lg, 36, 240, Color.FromArgb(22, 255, 120, 30), 4);
-        g.DrawString("MMORPG ตัวละครชิบิ 3D · เล่นฟรี · ไอดีเดียวเล่นได้ทั้ง PC และเว็บ", T.F(12), new SolidBrush(Color.FromArgb(235, 238, 244)), 40, 302);
+        using (var f = T.F(12)) using (var b = new SolidBrush(Color.FromArgb(235, 238, 244))) g.DrawString("MMORPG ตัวละครชิบิ 3D · เล่นฟรี · ไอดีเดียวเล่นได้ทั้ง PC และเว็บ", f, b, 40, 302);
         for (int i = 0; i < Math.Min(2, news.Count); i++)
         {
             Rectangle r = new Rectangle(40 + i * 362, 340, 350, 128);
@@ -269,9 +270,9 @@ internal class LForm : Form
             }
             using (var b = new SolidBrush(T.GOLD)) g.FillRectangle(b, r.X + 16, r.Y + 18, 3, 18);
             string[] n = news[i];
-            g.DrawString((n[0] != "" ? "ข่าว · " + n[0] : "ข่าว"), T.F(8.5f), new SolidBrush(Color.FromArgb(200, T.GOLD)), r.X + 26, r.Y + 12);
-            g.DrawString(n[1], T.F(11.5f, FontStyle.Bold), new SolidBrush(T.GOLD2), new RectangleF(r.X + 26, r.Y + 28, r.Width - 40, 24), new StringFormat { Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap });
-            g.DrawString(n[2].Replace("\n", " · "), T.F(9.5f), new SolidBrush(Color.FromArgb(215, 222, 232)), new RectangleF(r.X + 18, r.Y + 58, r.Width - 34, 60), new StringFormat { Trimming = StringTrimming.EllipsisWord });
+            using (var f = T.F(8.5f)) using (var b = new SolidBrush(Color.FromArgb(200, T.GOLD))) g.DrawString((n[0] != "" ? "ข่าว · " + n[0] : "ข่าว"), f, b, r.X + 26, r.Y + 12);
+            using (var f = T.F(11.5f, FontStyle.Bold)) using (var b = new SolidBrush(T.GOLD2)) using (var sf = new StringFormat { Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap }) g.DrawString(n[1], f, b, new RectangleF(r.X + 26, r.Y + 28, r.Width - 40, 24), sf);
+            using (var f = T.F(9.5f)) using (var b = new SolidBrush(Color.FromArgb(215, 222, 232))) using (var sf = new StringFormat { Trimming = StringTrimming.EllipsisWord }) g.DrawString(n[2].Replace("\n", " · "), f, b, new RectangleF(r.X + 18, r.Y + 58, r.Width - 34, 60), sf);
         }
     }
 
@@ -343,7 +344,7 @@ internal class LForm : Form
     List<Process> GameProcs()
     {
         var list = new List<Process>();
-        try { foreach (var q in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(gameExe))) try { if (q.StartTime >= t0) list.Add(q); } catch { } } catch { }
+        try { foreach (var q in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(gameExe))) { try { if (q.StartTime >= t0) { list.Add(q); continue; } } catch { } q.Dispose(); } } catch { }
         return list;
     }
     void Watch()
@@ -366,6 +367,7 @@ internal class LForm : Form
                     if (vis < 0) vis = el;
                 }
                 catch { }
+                finally { q.Dispose(); }
             string cur = ""; try { using (var fs = new FileStream(progFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)) using (var sr = new StreamReader(fs, Encoding.UTF8)) cur = sr.ReadToEnd().Trim(); } catch { }
             if (cur != "" && cur != prev)
             {
@@ -680,6 +682,7 @@ internal class LForm : Form
                     Cleanup(use.chain);
                 }
                 else if (pl.ok) Cleanup(have);
+                else { Ready("เตรียมแพตช์ไม่ได้ · กดเริ่มเกมได้ (เกมจะลองโหลดเอง)"); return; }
                 break;
             }
             Ready("พร้อมเล่น · เวอร์ชัน " + latest);

@@ -84,7 +84,7 @@ class NewsPage : Page
             txt.MaximumSize = new Size(632, 0); txt.AutoSize = true;
             item.Controls.Add(txt);
             item.Height = y2 + txt.PreferredHeight + 14;
-            item.Paint += delegate(object s, PaintEventArgs e) { using (Pen gp = new Pen(T.GOLD)) { e.Graphics.FillRectangle(new SolidBrush(T.GOLD), 0, 10, 3, 22); } };
+            item.Paint += delegate(object s, PaintEventArgs e) { using (Pen gp = new Pen(T.GOLD)) using (var gb = new SolidBrush(T.GOLD)) { e.Graphics.FillRectangle(gb, 0, 10, 3, 22); } };
             list.Controls.Add(item);
             yy += item.Height + 8;
         }
