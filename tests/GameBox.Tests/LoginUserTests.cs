@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GameBox.Tests
 {
-    /// <summary>The login bridge's user: its Base64 JSON, and the AES cache of saved logins.</summary>
+    /// <summary>The login bridge's user and local-storage request: their Base64 JSON, and the AES cache of saved logins.</summary>
     public class LoginUserTests
     {
         private static JObject login(string username, string pwd, string remember, string type = "oas")
@@ -40,6 +40,19 @@ namespace GameBox.Tests
             Assert.Equal("42", user.uid);
             Assert.Equal("fb", user.type);
             Assert.False(user.isMain);
+        }
+
+        [Fact]
+        public void LocalStorageRequestKeepsItsValueAndItsCallbackApart()
+        {
+            LocalStorage storage = new LocalStorage(new JObject
+            {
+                ["action"] = Setup.B64("set"), ["type"] = Setup.B64("local"), ["key"] = Setup.B64("server"),
+                ["value"] = Setup.B64("s12"), ["callback"] = "window.onStorage"
+            });
+
+            Assert.Equal("s12", storage.value);
+            Assert.Equal("window.onStorage", storage.callback);
         }
 
         [Fact]

@@ -39,11 +39,10 @@ namespace GameBox.Tests
             Assert.Equal("http://127.0.0.1:" + server.Port + "/auth", server.RedirectUri);
             Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(10);
 
-            Assert.Contains("Authorization Successful", get(server.RedirectUri + "?t=EAAB123&state=s", HttpStatusCode.OK));
+            Assert.Contains("Authorization Successful", get(server.RedirectUri + "?t=EAAB123&state=" + server.State, HttpStatusCode.OK));
             OAuthLoopbackServer.OAuthResult callback = await result;
             Assert.True(callback.Success);
             Assert.Equal("EAAB123", callback.Token);
-            Assert.Equal("s", callback.AllParameters["state"]);
         }
 
         [Fact]
@@ -52,7 +51,7 @@ namespace GameBox.Tests
             server.Start();
             Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(10);
 
-            string page = get(server.RedirectUri + "?error=access_denied&error_description=" + Uri.EscapeDataString("<User denied>"), HttpStatusCode.BadRequest);
+            string page = get(server.RedirectUri + "?error=access_denied&state=" + server.State + "&error_description=" + Uri.EscapeDataString("<User denied>"), HttpStatusCode.BadRequest);
             Assert.Contains("&lt;User denied&gt;", page);
             OAuthLoopbackServer.OAuthResult callback = await result;
             Assert.False(callback.Success);
@@ -60,21 +59,23 @@ namespace GameBox.Tests
         }
 
         [Fact]
-        public async Task AnotherPathAnswers404AndKeepsWaiting()
+        public async Task AnotherPathOrATokenWithoutThisLoginsStateIsRefusedAndKeepsWaiting()
         {
             server.Start();
             Task<OAuthLoopbackServer.OAuthResult> result = server.WaitForCallbackAsync(1);
 
             get("http://127.0.0.1:" + server.Port + "/favicon.ico?t=x", HttpStatusCode.NotFound);
+            get(server.RedirectUri + "?t=foreign", HttpStatusCode.Forbidden);
+            get(server.RedirectUri + "?t=foreign&state=" + new OAuthLoopbackServer().State, HttpStatusCode.Forbidden);
             Assert.Null(await result);
-            get(server.RedirectUri + "?code=c1", HttpStatusCode.OK);
+            get(server.RedirectUri + "?code=c1&state=" + server.State, HttpStatusCode.OK);
         }
 
         [Fact]
         public void NoSystemBrowserStopsTheLoginAndHandsOnNothing()
         {
             bool called = false;
-            OAuthHelper.StartOAuthLogin("no-such-browser-page", token => called = true);
+            Assert.ThrowsAny<Exception>(() => OAuthHelper.StartOAuthLogin("no-such-browser-page", token => called = true));
             Assert.False(OAuthHelper.IsRunning);
             Assert.Null(OAuthHelper.CurrentRedirectUri);
             Assert.False(called);

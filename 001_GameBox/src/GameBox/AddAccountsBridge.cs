@@ -85,6 +85,7 @@ namespace GameBox
                     GameGlobal.share.loginAllUsers.Add(loginUser);
                 }
 
+                cookies.Clear();
                 cookieManager = browser.GetBrowserHost().RequestContext.GetCookieManager(this);
             }));
         }

@@ -79,25 +79,32 @@ namespace GameBox
                 {
                     try
                     {
-                        Stream ftpStream = respone.GetResponseStream();
-                        
-                        Stream outputStream = new FileStream(path, FileMode.Create);
-
-                        byte[] buffer = new byte[1024];
-                        long totalBytesRead = 0;
-                        int bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
-
-
-                        while (bytesRead > 0 && !windowClosed)
+                        using (respone)
+                        using (Stream ftpStream = respone.GetResponseStream())
+                        using (Stream outputStream = new FileStream(path, FileMode.Create))
                         {
-                            outputStream.Write(buffer, 0, bytesRead);
-                            totalBytesRead += bytesRead;
-                            this.progressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(SetProgressBar), totalBytesRead);
+                            byte[] buffer = new byte[1024];
+                            long totalBytesRead = 0;
+                            int bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
 
-                            bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+
+                            while (bytesRead > 0 && !windowClosed)
+                            {
+                                outputStream.Write(buffer, 0, bytesRead);
+                                totalBytesRead += bytesRead;
+                                this.progressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(SetProgressBar), totalBytesRead);
+
+                                bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                            }
+                            ftpStream.Close();
+                            outputStream.Close();
+                            if (maxPregressValue < 0 && !windowClosed)
+                            {
+                                // Without a content length the size is known only once the download ends;
+                                // it is set behind the queued progress updates, so the install step opens once.
+                                this.progressBar.Dispatcher.BeginInvoke(new Action(() => { maxPregressValue = totalBytesRead; this.progressBar.Maximum = maxPregressValue; SetProgressBar(totalBytesRead); }));
+                            }
                         }
-                        ftpStream.Close();
-                        outputStream.Close();
                     }
                     catch (Exception)
                     {
@@ -119,7 +126,7 @@ namespace GameBox
         public void SetProgressBar(double value)
         {
             this.progressBar.Value = value;
-            this.pregressTextBlock.Text = string.Format("{0:P}", value / maxPregressValue);
+            this.pregressTextBlock.Text = maxPregressValue > 0 ? string.Format("{0:P}", value / maxPregressValue) : "";
             if (maxPregressValue == value)
             {
                 this.Activate();
@@ -142,6 +149,8 @@ namespace GameBox
                 if (this.updateStep == UpdateStep.Install)
                 {
                     Console.WriteLine(ex.Message);
+                    closeWindow(true);
+                    return;
                 }
             }
             closeWindow();

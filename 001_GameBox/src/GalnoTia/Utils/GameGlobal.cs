@@ -51,7 +51,7 @@ namespace GalnoTia.Utils
 
     public void bossKeyEvent()
     {
-      foreach (object window in visibleWindows)
+      foreach (object window in visibleWindows.ToArray())
       {
         if (window is Window)
         {
@@ -136,9 +136,12 @@ namespace GalnoTia.Utils
         Uri _uri = new Uri(GameResource.resourceRoot() + "Resource/Language/" + _language + ".xaml", UriKind.Relative);
         XmlDocument doc = new XmlDocument();
         StreamResourceInfo info = System.Windows.Application.GetResourceStream(_uri);
-        Stream stream = info.Stream;
-        StreamReader reader = new StreamReader(stream);
-        string xml = reader.ReadToEnd();
+        string xml;
+        using (Stream stream = info.Stream)
+        using (StreamReader reader = new StreamReader(stream))
+        {
+          xml = reader.ReadToEnd();
+        }
         doc.LoadXml(xml);
         XmlNode node = doc.ChildNodes[0];
         XmlNodeList childNodes = node.ChildNodes;

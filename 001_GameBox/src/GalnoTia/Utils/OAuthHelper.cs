@@ -39,9 +39,9 @@ namespace GalnoTia.Utils
                     StopServer();
                 };
 
-                // 构建带回调 URI 的 OAuth URL（通过配置的参数名自动追加）
+                // 构建带 state 和回调 URI 的 OAuth URL（回调 URI 通过配置的参数名自动追加）
                 var separator = authUrl.Contains("?") ? "&" : "?";
-                var fullUrl = authUrl + separator + "scheme=" + Program.appScheme + "&" + RedirectUriParamName + "=" + Uri.EscapeDataString(_server.RedirectUri);
+                var fullUrl = authUrl + separator + "scheme=" + Program.appScheme + "&state=" + _server.State + "&" + RedirectUriParamName + "=" + Uri.EscapeDataString(_server.RedirectUri);
 
                 // 打开系统默认浏览器
                 try
@@ -51,6 +51,7 @@ namespace GalnoTia.Utils
                 catch (Exception)
                 {
                     StopServer();
+                    throw;
                 }
             }
         }

@@ -40,6 +40,11 @@ namespace GalnoTia.Utils
         public string RedirectUri => "http://127.0.0.1:" + Port + CallbackPath;
 
         /// <summary>
+        /// 本次登录的 state，授权 URL 带上，回调必须原样带回
+        /// </summary>
+        public string State { get; } = Guid.NewGuid().ToString("N");
+
+        /// <summary>
         /// 成功后的 HTML 响应
         /// </summary>
         public string SuccessHtml { get; set; } = @"
@@ -326,6 +331,14 @@ namespace GalnoTia.Utils
 
                 // 解析查询参数
                 var query = HttpUtility.ParseQueryString(request.Url.Query);
+
+                // 不带本次 state 的回调不是本次登录发起的
+                if (query["state"] != State)
+                {
+                    response.StatusCode = 403;
+                    response.Close();
+                    return;
+                }
 
                 // 支持多种参数格式 (token/t/access_token/code)
                 var result = new OAuthResult

@@ -53,7 +53,7 @@ namespace GameBox.Bridge
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(new { clientVersion = GalnoTia.Utils.GameGlobal.share.gameConfig.clientVersion, copyright = GalnoTia.Utils.GameGlobal.share.gameConfig.copyright, officalHost = copyHost, aboutImageName = GalnoTia.Utils.GameGlobal.share.gameConfig.aboutImageName });
 
                 var jsFunc = funcName + "('{0}')";
-                jsFunc = string.Format(jsFunc, json);
+                jsFunc = string.Format(jsFunc, System.Web.HttpUtility.JavaScriptStringEncode(json));
                 browser.GetMainFrame().ExecuteJavaScriptAsync(jsFunc, "about:blank", 1);
             }));
 

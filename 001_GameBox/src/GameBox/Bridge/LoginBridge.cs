@@ -40,7 +40,7 @@ namespace GameBox.Bridge
                 JObject res = JObject.Parse(json);
                 res.Add("isMain",true);
                 LoginUser loginUser = new LoginUser(res);
-                string jsonStr = JsonConvert.SerializeObject(new { code = Convert.ToBase64String(Encoding.Default.GetBytes("1")), token = loginUser.token, username = Convert.ToBase64String(Encoding.Default.GetBytes(loginUser.username)) });
+                string jsonStr = JsonConvert.SerializeObject(new { code = Convert.ToBase64String(Encoding.Default.GetBytes("1")), token = loginUser.token, username = Convert.ToBase64String(Encoding.UTF8.GetBytes(loginUser.username)) });
 
                 AccountManage.getInstance().AddMainUser(res);
                 AccountManage.getInstance().SaveFile();
@@ -105,7 +105,7 @@ namespace GameBox.Bridge
                 String jsonStr = JsonConvert.SerializeObject(userList);
                 var jsFunc = (string)res["callback"];
                 jsFunc += "('{0}')";
-                jsFunc = string.Format(jsFunc, jsonStr);
+                jsFunc = string.Format(jsFunc, System.Web.HttpUtility.JavaScriptStringEncode(jsonStr));
                 loginWindow.browser.GetMainFrame().ExecuteJavaScriptAsync(jsFunc, "about:blank", 1);
             }));
         }

@@ -131,7 +131,7 @@ namespace GameBox.Utils {
 
             Zhuhao tmp_zh = new Zhuhao(type, account, pwd, remember, automatic, "", "");
             Account tmp_zanghao = new Account(tmp_zh, null, null, Base64Encode("true"));
-            if (m_MainUser == tmp_zh) {
+            if (m_MainUser != null && m_MainUser.username == tmp_zh.username) {
                 PutUser();
                 return false;
             }

@@ -118,10 +118,12 @@ namespace GameBox.Utils
             try
             {
                 HttpWebRequest request = asyncResult.AsyncState as HttpWebRequest;
-                HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse;
-
-                StreamReader stream = new StreamReader(response.GetResponseStream());
-                string json = stream.ReadToEnd();
+                string json;
+                using (HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse)
+                using (StreamReader stream = new StreamReader(response.GetResponseStream()))
+                {
+                    json = stream.ReadToEnd();
+                }
 
                 if (currentWindow is Window)
                 {

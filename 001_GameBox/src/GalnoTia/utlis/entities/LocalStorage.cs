@@ -21,7 +21,7 @@ namespace GalnoTia.utlis.entities
       {
         value = System.Text.Encoding.Default.GetString(Convert.FromBase64String(value));
       }
-      callback = (string)data["value"];
+      callback = (string)data["callback"];
     }
   }
 }

@@ -24,7 +24,7 @@ namespace GalnoTia.utlis.entities
       token = (string)json2["token"];
       token = System.Text.Encoding.Default.GetString(Convert.FromBase64String(token));
       username = (string)json2["username"];
-      username = System.Text.Encoding.Default.GetString(Convert.FromBase64String(username));
+      username = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(username));
       pwd = (string)json2["pwd"];
       pwd = System.Text.Encoding.Default.GetString(Convert.FromBase64String(pwd));
       remember = json2.ContainsKey("remember") ? (string)json2["remember"] : "";
@@ -46,7 +46,7 @@ namespace GalnoTia.utlis.entities
       token = (string)data["token"];
       token = System.Text.Encoding.Default.GetString(Convert.FromBase64String(token));
       username = (string)data["username"];
-      username = System.Text.Encoding.Default.GetString(Convert.FromBase64String(username));
+      username = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(username));
       pwd = (string)data["pwd"];
       pwd = System.Text.Encoding.Default.GetString(Convert.FromBase64String(pwd));
       remember = data.ContainsKey("remember") ? (string)data["remember"] : "";
@@ -105,7 +105,7 @@ namespace GalnoTia.utlis.entities
           foreach (var item in loginArray)
           {
             string _username = (string)item["username"];
-            _username = System.Text.Encoding.Default.GetString(Convert.FromBase64String(_username));
+            _username = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(_username));
             if (_username != username)
             {
               newLoginArray.Add(item);

@@ -79,14 +79,19 @@ namespace GameBox.UI.Main.From
             {
                 // The growth is added to what the cancel button already grew, so confirm moves
                 // left by both and stays clear of it. If cancel grew 15 px and confirm needs 20 px
-                // more, confirm moves 35 px.
+                // more, confirm moves 35 px; if confirm fits, it still moves the 15 px.
                 diffLength += stringLength - confirmButton.Width;
-                confirmButton.Location = new Point(confirmButton.Location.X - diffLength, confirmButton.Location.Y);
                 confirmButton.Width = stringLength;
             }
+            confirmButton.Location = new Point(confirmButton.Location.X - diffLength, confirmButton.Location.Y);
 
-            diffLength += stringLength - remindCheckBox.Width;
-            remindCheckBox.Width = stringLength;
+            // The check box is measured by its own text, and only its growth widens the form.
+            stringLength = FontUtils.GetStringLength(remindCheckBox.Font, remindCheckBox.Text) + 10;
+            if (stringLength > remindCheckBox.Width)
+            {
+                diffLength += stringLength - remindCheckBox.Width;
+                remindCheckBox.Width = stringLength;
+            }
 
             // The form only ever gets wider from this layout code, never narrower.
             if (diffLength > 0) Width += diffLength;
@@ -356,10 +361,11 @@ namespace GameBox.UI.Main.From
         private void showAccountForm()
         {
             // Both Load and OnShown call this method, so any earlier browser is taken off the form
-            // before a new one is added.
+            // and disposed before a new one is added.
             if (browser != null && this.Controls.Contains(browser))
             {
                 this.Controls.Remove(browser);
+                browser.Dispose();
             }
             browser = new ChromiumWebBrowser(GameGlobal.share.gameConfig.accountsUrl());
             // 0xFF323232 is an opaque (50, 50, 50), packed the same way as ColorToUInt.
@@ -611,8 +617,8 @@ namespace GameBox.UI.Main.From
             this.confirmButton.Margin = new Padding(4, 5, 4, 5);
             this.confirmButton.Name = "confirmButton";
             this.confirmButton.normalImage = Resources.dialog_confirm_button_normal;
-            this.confirmButton.overImage = Resources.dialog_confirm_button_press;
-            this.confirmButton.pressImage = Resources.dialog_confirm_button_enter;
+            this.confirmButton.overImage = Resources.dialog_confirm_button_enter;
+            this.confirmButton.pressImage = Resources.dialog_confirm_button_press;
             this.confirmButton.Size = new Size(64, 30);
             this.confirmButton.TabIndex = 4;
             this.confirmButton.title = "确定";

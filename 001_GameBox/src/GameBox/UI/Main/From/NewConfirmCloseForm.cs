@@ -48,9 +48,9 @@ namespace GameBox.UI.Main.From
             this.msgDetailLabel.Text = msg;
             this.cancelButton.title = GameGlobal.localized("game_cancel");
             // Each button grows to fit its localized title plus 10 px with its right edge fixed.
-            // Confirm's shift adds cancel's growth so the two keep their gap, and the form widens
-            // by the sum: cancel needing 95 px gives 20, confirm needing 85 px moves 30 left and
-            // the form grows 30.
+            // Confirm shifts by cancel's growth even when its own title fits, plus its own growth,
+            // so the two keep their gap, and the form widens by the sum: cancel needing 95 px gives
+            // 20, confirm needing 85 px moves 30 left and the form grows 30.
             int width = FontUtils.GetStringLength(cancelButton.Font, cancelButton.title, 0) + 10;
             int distance = 0;
             if (width > cancelButton.Width)
@@ -66,10 +66,10 @@ namespace GameBox.UI.Main.From
             if (width > confirmButton.Width)
             {
                 distance += (width - confirmButton.Width);
-                this.confirmButton.Location = new Point(confirmButton.Location.X - distance,
-                    confirmButton.Location.Y);
                 this.confirmButton.Width = width;
             }
+            this.confirmButton.Location = new Point(confirmButton.Location.X - distance,
+                confirmButton.Location.Y);
             if(distance > 0) this.Width += distance;
 
             // msg may carry "$replace", filled here with the configured game name.
