@@ -53,6 +53,8 @@ namespace GalnoTia.Utils
     {
       foreach (object window in visibleWindows.ToArray())
       {
+        // a window closed while a dialog above was shown is left out
+        if (!visibleWindows.Contains(window)) continue;
         if (window is Window)
         {
           Window _window = window as Window;
