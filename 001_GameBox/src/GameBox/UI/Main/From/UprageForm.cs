@@ -75,22 +75,27 @@ namespace GameBox.UI.Main.From
                 {
                     try
                     {
-                        Stream ftpStream = respone.GetResponseStream();
-                        Stream outputStream = new FileStream(path, FileMode.Create);
-
-                        byte[] buffer = new byte[1024];
-                        long totalBytesRead = 0;
-                        int bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
-                        while (bytesRead > 0 && !windowClosed)
+                        using (respone)
+                        using (Stream ftpStream = respone.GetResponseStream())
+                        using (Stream outputStream = new FileStream(path, FileMode.Create))
                         {
-                            outputStream.Write(buffer, 0, bytesRead);
-                            totalBytesRead += bytesRead;
-                            // 经由父窗口回到界面线程：本窗口关闭后也不会出错
-                            parentForm.BeginInvoke(new Action<long>(setProgress), totalBytesRead);
-                            bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                            byte[] buffer = new byte[1024];
+                            long totalBytesRead = 0;
+                            int bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                            while (bytesRead > 0 && !windowClosed)
+                            {
+                                outputStream.Write(buffer, 0, bytesRead);
+                                totalBytesRead += bytesRead;
+                                // 经由父窗口回到界面线程：本窗口关闭后也不会出错
+                                parentForm.BeginInvoke(new Action<long>(setProgress), totalBytesRead);
+                                bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                            }
+                            if (maxPregressValue < 0 && !windowClosed)
+                            {
+                                // 没有 Content-Length 时下载完才知道大小；排在进度更新之后，安装按钮只开一次
+                                parentForm.BeginInvoke(new Action(() => { maxPregressValue = totalBytesRead; setProgress(totalBytesRead); }));
+                            }
                         }
-                        ftpStream.Close();
-                        outputStream.Close();
                     }
                     catch (Exception)
                     {
@@ -108,8 +113,11 @@ namespace GameBox.UI.Main.From
         private void setProgress(long value)
         {
             if (windowClosed) return;
-            progressBar.Value = (int)(value * 100 / maxPregressValue);
-            pregressLabel.Text = string.Format("{0:P}", (double)value / maxPregressValue);
+            if (maxPregressValue > 0)
+            {
+                progressBar.Value = (int)(value * 100 / maxPregressValue);
+                pregressLabel.Text = string.Format("{0:P}", (double)value / maxPregressValue);
+            }
             if (maxPregressValue == value)
             {
                 Activate();
@@ -128,6 +136,8 @@ namespace GameBox.UI.Main.From
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                closeWindow(true);
+                return;
             }
             closeWindow();
         }
