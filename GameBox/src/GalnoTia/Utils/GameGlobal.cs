@@ -203,7 +203,7 @@ namespace GalnoTia.Utils
     });
     public bool chickClientUpdating = false;
     public UpdateDialogWindow updateDialogWindow = null;
-    public UprageForm uprageForm = null;
+    public UpgradeForm upgradeForm = null;
     public List<GalnoTia.utlis.entities.LoginUser> loginUsers = new List<GalnoTia.utlis.entities.LoginUser>();
     public List<GalnoTia.utlis.entities.LoginUser> loginAllUsers = new List<GalnoTia.utlis.entities.LoginUser>();
     public List<ChromiumWebBrowser> browsers = new List<ChromiumWebBrowser>();

@@ -58,7 +58,7 @@ namespace GameBox.From
             ChromiumWebBrowser browser = new ChromiumWebBrowser(url, requestContext);
             var ops = BindingOptions.DefaultBinder;
             ops.CamelCaseJavascriptNames = false;
-            browser.JavascriptObjectRepository.Register("external", new GameBirdge(this, browser), false, ops);
+            browser.JavascriptObjectRepository.Register("external", new GameBridge(this, browser), false, ops);
             string title = loginUser != null ? loginUser.username : GameGlobal.share.gameConfig.gameName;
             browserTabHeader.addTabItem(newTabHeader(title, loginUser, browser));
         }

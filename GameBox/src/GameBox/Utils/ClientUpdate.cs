@@ -79,7 +79,7 @@ namespace GameBox.Utils
             else if (currentWindow is System.Windows.Forms.Form)
             {
                 System.Windows.Forms.Form window = currentWindow as System.Windows.Forms.Form;
-                UprageForm update = new UprageForm(dialogMassage, download_url, window);
+                UpgradeForm update = new UpgradeForm(dialogMassage, download_url, window);
                 update.Icon = window.Icon;
                 update.Left = window.Left + window.Width / 2 - update.Width / 2;
                 update.Top = window.Top + window.Height / 2 - update.Height / 2;

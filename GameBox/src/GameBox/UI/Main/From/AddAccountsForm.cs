@@ -107,7 +107,7 @@ namespace GameBox.UI.Main.From
             browser = new ChromiumWebBrowser(GameGlobal.share.gameConfig.accountsUrl());
             // 0xFF323232 is an opaque (50, 50, 50), packed the same way as ColorToUInt.
             browser.BrowserSettings.BackgroundColor = 0xFF323232u;
-            browser.LifeSpanHandler = new FormBrowersLifeSpanHandler(this, true);
+            browser.LifeSpanHandler = new FormBrowserLifeSpanHandler(this, true);
             var ops = BindingOptions.DefaultBinder;
             // With camel-casing off, the page calls the bridge's members by their C# names exactly
             // as written.

@@ -26,7 +26,7 @@ namespace GameBox.UI.Main.From
 
             ChromiumWebBrowser browser = new ChromiumWebBrowser(GameGlobal.share.gameConfig.loginUrl());
             browser.BrowserSettings.BackgroundColor = 0xFF323232u;
-            browser.LifeSpanHandler = new FormBrowersLifeSpanHandler(this, true);
+            browser.LifeSpanHandler = new FormBrowserLifeSpanHandler(this, true);
             var ops = BindingOptions.DefaultBinder;
             ops.CamelCaseJavascriptNames = false;
             browser.JavascriptObjectRepository.Register("external", new AddAccountsBridge(this, browser, tabHeader), false, ops);

@@ -7,11 +7,11 @@ namespace GameBox.Handler
     /// 窗体中浏览器的生命周期：页面弹出的窗口改用系统浏览器打开；
     /// closeForm 为 true 时页面的 window.close() 关闭所在窗体，否则忽略
     /// </summary>
-    class FormBrowersLifeSpanHandler : ILifeSpanHandler
+    class FormBrowserLifeSpanHandler : ILifeSpanHandler
     {
         private bool closeForm;
 
-        public FormBrowersLifeSpanHandler(Form form, bool closeForm)
+        public FormBrowserLifeSpanHandler(Form form, bool closeForm)
         {
             this.closeForm = closeForm;
         }
@@ -20,7 +20,7 @@ namespace GameBox.Handler
         {
             newBrowser = null;
             // 与游戏页的 WINIE_OpenWithSystemBrowser 相同（只开 http/https）；不碰界面，无需回到界面线程
-            new GameBirdge(null, null).WINIE_OpenWithSystemBrowser(targetUrl);
+            new GameBridge(null, null).WINIE_OpenWithSystemBrowser(targetUrl);
             return true;
         }
 

@@ -11,12 +11,12 @@ using System.Windows.Forms;
 
 namespace GameBox
 {
-    class GameBirdge
+    class GameBridge
     {
         private GamePlayForm gamePlayForm;
         private ChromiumWebBrowser browser;
 
-        public GameBirdge(GamePlayForm gamePlayForm, ChromiumWebBrowser browser)
+        public GameBridge(GamePlayForm gamePlayForm, ChromiumWebBrowser browser)
         {
             this.gamePlayForm = gamePlayForm;
             this.browser = browser;

@@ -16,7 +16,7 @@ namespace GameBox.UI.Main.From
     /// <summary>
     /// 客户端更新（UpdateDialogWindow 的 WinForms 版）：提示新版本，下载安装包并显示进度，再安装
     /// </summary>
-    public class UprageForm : BaseDialogForm
+    public class UpgradeForm : BaseDialogForm
     {
         private string downloadUrl;
 
@@ -35,7 +35,7 @@ namespace GameBox.UI.Main.From
         private ProgressBar progressBar;
         private GameButton downloadButton;
 
-        public UprageForm(string message, string downloadUrl, Form parentForm)
+        public UpgradeForm(string message, string downloadUrl, Form parentForm)
         {
             InitializeComponent();
             Icon = GameResource.gameFormIcon();
@@ -47,7 +47,7 @@ namespace GameBox.UI.Main.From
             this.downloadUrl = downloadUrl;
             this.message = message;
             GameGlobal.share.addVisibleWindow(this);
-            GameGlobal.share.uprageForm = this;
+            GameGlobal.share.upgradeForm = this;
             path = Environment.GetFolderPath(Environment.SpecialFolder.Templates) + @"\" + GameGlobal.share.gameConfig.gameName + " Setup.exe";
             contentLabel.Text = GameGlobal.localized("game_discover_new_version") + " " + message;
 
@@ -154,7 +154,7 @@ namespace GameBox.UI.Main.From
         private void closeWindowSet(object sender, FormClosedEventArgs e)
         {
             windowClosed = true;
-            GameGlobal.share.uprageForm = null;
+            GameGlobal.share.upgradeForm = null;
         }
 
         private void InitializeComponent()
@@ -209,7 +209,7 @@ namespace GameBox.UI.Main.From
             this.downloadButton.title = "立即下载";
             this.downloadButton.titleColor = Color.White;
             //
-            // UprageForm
+            // UpgradeForm
             //
             this.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = Color.FromArgb(50, 50, 50);
@@ -218,7 +218,7 @@ namespace GameBox.UI.Main.From
             this.Controls.Add(this.progressBar);
             this.Controls.Add(this.pregressLabel);
             this.Controls.Add(this.contentLabel);
-            this.Name = "UprageForm";
+            this.Name = "UpgradeForm";
             this.Controls.SetChildIndex(this.navigationPanel, 0);
             this.Controls.SetChildIndex(this.contentLabel, 0);
             this.Controls.SetChildIndex(this.pregressLabel, 0);
