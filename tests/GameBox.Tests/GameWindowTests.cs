@@ -38,19 +38,19 @@ namespace GameBox.Tests
                 strip.addTabItem(b);
                 strip.addTabItem(blank);
 
-                Assert.Same(blank, strip.seletedTabHeader());
+                Assert.Same(blank, strip.selectedTabItem());
                 strip.selectTabItem(a);
                 Assert.True(a.browser.Visible);
                 Assert.False(b.browser.Visible);
 
                 strip.removeTabItem(blank);
-                Assert.Same(a, strip.seletedTabHeader());
+                Assert.Same(a, strip.selectedTabItem());
                 ChromiumWebBrowser closed = a.browser;
                 strip.removeTabItem(a);
                 strip.removeTabItem(a);
                 Assert.True(closed.IsDisposed);
                 Assert.DoesNotContain(closed, panel.Controls.Cast<Control>());
-                Assert.Same(b, strip.seletedTabHeader());
+                Assert.Same(b, strip.selectedTabItem());
                 Assert.True(b.browser.Visible);
 
                 strip.reloadAllBrowsers(true);

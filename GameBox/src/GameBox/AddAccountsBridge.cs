@@ -124,7 +124,7 @@ namespace GameBox
             browser.Invoke(new Action(() =>
             {
                 JObject o = JObject.Parse(json);             
-                string result = AccountManage.getInstance().GetRuningList();
+                string result = AccountManage.getInstance().GetRunningList();
                 Console.WriteLine(result);
                 string callbackFunction = (string)o["callback"];
                 callbackFunction = callbackFunction + "('{0}')";
@@ -200,12 +200,12 @@ namespace GameBox
                         if (fbRelogin)
                         {
                             string logined = GameGlobal.localized("game_logined");
-                            NewConfirmCloseForm farm = new NewConfirmCloseForm(logined.Replace("{uname}", loginUser.username), false);
-                            farm.Owner = ownerForm;
-                            farm.Icon = ownerForm.Icon;
-                            farm.StartPosition = FormStartPosition.CenterParent;
-                            farm.ShowDialog();
-                            farm.Activate();
+                            NewConfirmCloseForm form = new NewConfirmCloseForm(logined.Replace("{uname}", loginUser.username), false);
+                            form.Owner = ownerForm;
+                            form.Icon = ownerForm.Icon;
+                            form.StartPosition = FormStartPosition.CenterParent;
+                            form.ShowDialog();
+                            form.Activate();
                             fbRelogin = false;
                         }
                         else
@@ -291,14 +291,14 @@ namespace GameBox
                 {
                     string callback = (string)o["callback"];
                     message = Encoding.UTF8.GetString(Convert.FromBase64String(message));
-                    NewConfirmCloseForm farm = new NewConfirmCloseForm(message, true);
-                    farm.browser = browser;
-                    farm.callback = callback;
-                    farm.Owner = ownerForm;
-                    farm.Icon = ownerForm.Icon;
-                    farm.StartPosition = FormStartPosition.CenterParent;
-                    farm.ShowDialog();
-                    farm.Activate();
+                    NewConfirmCloseForm form = new NewConfirmCloseForm(message, true);
+                    form.browser = browser;
+                    form.callback = callback;
+                    form.Owner = ownerForm;
+                    form.Icon = ownerForm.Icon;
+                    form.StartPosition = FormStartPosition.CenterParent;
+                    form.ShowDialog();
+                    form.Activate();
                 }
                 else
                 {
@@ -311,12 +311,12 @@ namespace GameBox
                         }
                         catch (JsonReaderException)
                         {
-                            NewConfirmCloseForm farm = new NewConfirmCloseForm(message, false);
-                            farm.Owner = ownerForm;
-                            farm.Icon = ownerForm.Icon;
-                            farm.StartPosition = FormStartPosition.CenterParent;
-                            farm.ShowDialog();
-                            farm.Activate();
+                            NewConfirmCloseForm form = new NewConfirmCloseForm(message, false);
+                            form.Owner = ownerForm;
+                            form.Icon = ownerForm.Icon;
+                            form.StartPosition = FormStartPosition.CenterParent;
+                            form.ShowDialog();
+                            form.Activate();
                         }
                     }
                 }

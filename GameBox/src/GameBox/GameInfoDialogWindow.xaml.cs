@@ -8,14 +8,14 @@ namespace GameBox
     {
         public FinishDelegate finishDelegate;
 
-        public GameInfoDialogWindow(string title, string mssage, FinishDelegate func = null)
+        public GameInfoDialogWindow(string title, string message, FinishDelegate func = null)
         {
             InitializeComponent();
             this.finishDelegate = func;
             GameResource.autoDirection(this);
            
             this.titleTextBlock.Text = title;
-            this.contentTextBlock.Text = mssage;
+            this.contentTextBlock.Text = message;
         }
 
         private void dialogButtonClick(object sender, RoutedEventArgs e)

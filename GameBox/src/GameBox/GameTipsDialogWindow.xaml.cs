@@ -8,12 +8,12 @@ namespace GameBox
     {
         public FinishDelegate finishDelegate;
 
-        public GameTipsDialogWindow(string mssage, FinishDelegate func = null)
+        public GameTipsDialogWindow(string message, FinishDelegate func = null)
         {
             InitializeComponent();
             this.finishDelegate = func;
             GameResource.autoDirection(this);
-            this.contentTextBlock.Text = mssage;
+            this.contentTextBlock.Text = message;
         }
 
         private void dialogButtonClick(object sender, RoutedEventArgs e)

@@ -53,10 +53,10 @@ namespace GameBox
                 checkClientUpdate();
             };
 
-            initBrowers();
+            initBrowser();
         }
 
-        void initBrowers()
+        void initBrowser()
         {
             CefSharp.BindingOptions bindingOptions = CefSharp.BindingOptions.DefaultBinder;
             bindingOptions.CamelCaseJavascriptNames = false;

@@ -21,7 +21,7 @@ namespace GameBox
 
         private string message;
 
-        private double maxPregressValue = 0;
+        private double maxProgressValue = 0;
 
         private string path;
 
@@ -49,7 +49,7 @@ namespace GameBox
             this.contentTextBlock.Text = notice + " " + message;
 
             this.progressBar.Visibility = Visibility.Collapsed;
-            this.pregressTextBlock.Visibility = Visibility.Collapsed;
+            this.progressTextBlock.Visibility = Visibility.Collapsed;
             this.contentTextBlock.Margin = new Thickness(20, 60, 20, 0);
 
             string downloadCaption = Application.Current.FindResource("game_download_now") as string;
@@ -63,7 +63,7 @@ namespace GameBox
             this.updateStep = UpdateStep.Download;
             this.contentTextBlock.Text = message;
             this.progressBar.Visibility = Visibility.Visible;
-            this.pregressTextBlock.Visibility = Visibility.Visible;
+            this.progressTextBlock.Visibility = Visibility.Visible;
             this.contentTextBlock.Margin = new Thickness(20, 60, 60, 0);
             string downloadCaption = Application.Current.FindResource("game_downloading") as string;
             this.downloadButton.Content = downloadCaption;
@@ -71,21 +71,21 @@ namespace GameBox
             this.downloadButton.RemoveHandler(e.RoutedEvent, new RoutedEventHandler(download));
             try
             {
-                WebRequest myReqFTP = WebRequest.Create(downloadUrl);
-                WebResponse respone = myReqFTP.GetResponse();
-                maxPregressValue = respone.ContentLength;
-                this.progressBar.Maximum = maxPregressValue;
+                WebRequest request = WebRequest.Create(downloadUrl);
+                WebResponse response = request.GetResponse();
+                maxProgressValue = response.ContentLength;
+                this.progressBar.Maximum = maxProgressValue;
                 ThreadPool.QueueUserWorkItem(new WaitCallback((obj) =>
                 {
                     try
                     {
-                        using (respone)
-                        using (Stream ftpStream = respone.GetResponseStream())
+                        using (response)
+                        using (Stream responseStream = response.GetResponseStream())
                         using (Stream outputStream = new FileStream(path, FileMode.Create))
                         {
                             byte[] buffer = new byte[1024];
                             long totalBytesRead = 0;
-                            int bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                            int bytesRead = responseStream.Read(buffer, 0, buffer.Length);
 
 
                             while (bytesRead > 0 && !windowClosed)
@@ -94,15 +94,15 @@ namespace GameBox
                                 totalBytesRead += bytesRead;
                                 this.progressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(SetProgressBar), totalBytesRead);
 
-                                bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                                bytesRead = responseStream.Read(buffer, 0, buffer.Length);
                             }
-                            ftpStream.Close();
+                            responseStream.Close();
                             outputStream.Close();
-                            if (maxPregressValue < 0 && !windowClosed)
+                            if (maxProgressValue < 0 && !windowClosed)
                             {
                                 // Without a content length the size is known only once the download ends;
                                 // it is set behind the queued progress updates, so the install step opens once.
-                                this.progressBar.Dispatcher.BeginInvoke(new Action(() => { maxPregressValue = totalBytesRead; this.progressBar.Maximum = maxPregressValue; SetProgressBar(totalBytesRead); }));
+                                this.progressBar.Dispatcher.BeginInvoke(new Action(() => { maxProgressValue = totalBytesRead; this.progressBar.Maximum = maxProgressValue; SetProgressBar(totalBytesRead); }));
                             }
                         }
                     }
@@ -126,8 +126,8 @@ namespace GameBox
         public void SetProgressBar(double value)
         {
             this.progressBar.Value = value;
-            this.pregressTextBlock.Text = maxPregressValue > 0 ? string.Format("{0:P}", value / maxPregressValue) : "";
-            if (maxPregressValue == value)
+            this.progressTextBlock.Text = maxProgressValue > 0 ? string.Format("{0:P}", value / maxProgressValue) : "";
+            if (maxProgressValue == value)
             {
                 this.Activate();
                 this.updateStep = UpdateStep.Install;

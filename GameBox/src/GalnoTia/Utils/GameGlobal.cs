@@ -185,7 +185,7 @@ namespace GalnoTia.Utils
       }
     }
 
-    public static bool cuurentNaruto()
+    public static bool currentNaruto()
     {
       return CURRENT_PRE_GAME_ID == PRE_NARUTO_GAME_ID;
     }
@@ -201,7 +201,7 @@ namespace GalnoTia.Utils
       share.gameConfig = GameConfig.readConfig(CURRENT_PRE_GAME_ID);
       return share;
     });
-    public bool chickClientUpdating = false;
+    public bool checkingClientUpdate = false;
     public UpdateDialogWindow updateDialogWindow = null;
     public UpgradeForm upgradeForm = null;
     public List<GalnoTia.utlis.entities.LoginUser> loginUsers = new List<GalnoTia.utlis.entities.LoginUser>();

@@ -65,7 +65,7 @@ namespace GameBox.From
 
         public ChromiumWebBrowser currentBrowser()
         {
-            return browserTabHeader.seletedTabHeader().browser;
+            return browserTabHeader.selectedTabItem().browser;
         }
 
         private TabHeader newTabHeader(string title, LoginUser loginUser, ChromiumWebBrowser browser)
@@ -140,7 +140,7 @@ namespace GameBox.From
 
         private void updateButton_MouseClick(object sender, MouseEventArgs e)
         {
-            if (GameGlobal.share.chickClientUpdating) return;
+            if (GameGlobal.share.checkingClientUpdate) return;
             new ClientUpdate(this, false).sendUpdateRequest();
         }
 

@@ -58,7 +58,7 @@ namespace GameBox.TabControl
             }
         }
 
-        public TabHeader seletedTabHeader()
+        public TabHeader selectedTabItem()
         {
             return selectedTabHeader;
         }

@@ -130,7 +130,7 @@ namespace GameBox.Utils {
             string type = (string)data["type"];
 
             Zhuhao tmp_zh = new Zhuhao(type, account, pwd, remember, automatic, "", "");
-            Account tmp_zanghao = new Account(tmp_zh, null, null, Base64Encode("true"));
+            Account tmp_zhanghao = new Account(tmp_zh, null, null, Base64Encode("true"));
             if (m_MainUser != null && m_MainUser.username == tmp_zh.username) {
                 PutUser();
                 return false;
@@ -150,21 +150,21 @@ namespace GameBox.Utils {
             if (m_Accounts == null)
             {
                 m_Accounts = new List<Account>();
-                m_Accounts.Add(tmp_zanghao);
+                m_Accounts.Add(tmp_zhanghao);
             }
             else
             {
-                bool exsist = true;
+                bool isNew = true;
                 foreach (Account a in m_Accounts) {
                     if ((string)data["username"] == a.zhuhao.username) {
-                        exsist = false;
+                        isNew = false;
                         a.active_of_this_user = Base64Encode("true");
                     } else {
                         a.active_of_this_user = Base64Encode("false");
                     }
                 }
-                if(exsist)
-                    m_Accounts.Add(tmp_zanghao);
+                if(isNew)
+                    m_Accounts.Add(tmp_zhanghao);
 
             }
 
@@ -235,7 +235,7 @@ namespace GameBox.Utils {
             }
         }
 
-        public string GetRuningList() {
+        public string GetRunningList() {
             List<JObject> ret = new List<JObject>();
 
             JObject main = new JObject();
@@ -263,7 +263,7 @@ namespace GameBox.Utils {
             PutUser();
         }
 
-        private Account GetNowonAcount() {
+        private Account GetNowonAccount() {
             int nowon = int.Parse(this.nowon.Replace("zhanghao", ""));
             return this.m_Accounts[nowon];
         }
@@ -317,7 +317,7 @@ namespace GameBox.Utils {
                 return 0;
             }
 
-            if (SmallUserExsist(xiaohao)) {
+            if (SmallUserExists(xiaohao)) {
                 for (int i = 0; i < tmp_zhanghao.xiaohao.Count; i++) {
                     if (username == tmp_zhanghao.xiaohao[i].username) {
                         for (int j = 0; j < this.m_SmallUser.Count; j++) {
@@ -338,7 +338,7 @@ namespace GameBox.Utils {
             }
         }
 
-        private bool SmallUserExsist(Xiaohao xiaohao) {
+        private bool SmallUserExists(Xiaohao xiaohao) {
             for (int i = 0; i < m_SmallUser.Count; i++) {
                 if (m_SmallUser[i].username == xiaohao.username) {
                     return true;

@@ -20,7 +20,7 @@ namespace GameBox.Utils
             this.autoCheck = autoCheck;
         }
 
-        public void receiveUpdaetInfo(string str)
+        public void receiveUpdateInfo(string str)
         {
             JObject jobj = JObject.Parse(str);
 
@@ -64,12 +64,12 @@ namespace GameBox.Utils
             }
         }
 
-        void showUpdateWindow(string dialogMassage, string download_url)
+        void showUpdateWindow(string dialogMessage, string download_url)
         {
             if (currentWindow is Window)
             {
                 Window window = currentWindow as Window;
-                UpdateDialogWindow updateDialogWindow = new UpdateDialogWindow(dialogMassage, download_url, window);
+                UpdateDialogWindow updateDialogWindow = new UpdateDialogWindow(dialogMessage, download_url, window);
                 updateDialogWindow.Icon = window.Icon;
                 updateDialogWindow.Left = window.Left + window.Width / 2 - updateDialogWindow.Width / 2;
                 updateDialogWindow.Top = window.Top + window.Height / 2 - updateDialogWindow.Height / 2;
@@ -79,7 +79,7 @@ namespace GameBox.Utils
             else if (currentWindow is System.Windows.Forms.Form)
             {
                 System.Windows.Forms.Form window = currentWindow as System.Windows.Forms.Form;
-                UpgradeForm update = new UpgradeForm(dialogMassage, download_url, window);
+                UpgradeForm update = new UpgradeForm(dialogMessage, download_url, window);
                 update.Icon = window.Icon;
                 update.Left = window.Left + window.Width / 2 - update.Width / 2;
                 update.Top = window.Top + window.Height / 2 - update.Height / 2;
@@ -92,17 +92,17 @@ namespace GameBox.Utils
         {
             try
             {
-                GameGlobal.share.chickClientUpdating = true;
+                GameGlobal.share.checkingClientUpdate = true;
 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 HttpWebRequest request = WebRequest.Create(GalnoTia.Utils.GameGlobal.share.gameConfig.updateClientUrl()) as HttpWebRequest;
                 request.Method = "GET";
                 request.ContentType = "application/json";
-                request.BeginGetResponse(new AsyncCallback(Compleate), request);
+                request.BeginGetResponse(new AsyncCallback(Complete), request);
             }
             catch
             {
-                GameGlobal.share.chickClientUpdating = false;
+                GameGlobal.share.checkingClientUpdate = false;
                 if (!autoCheck)
                 {
                     updateFailed(currentWindow);
@@ -111,9 +111,9 @@ namespace GameBox.Utils
 
         }
 
-        public void Compleate(IAsyncResult asyncResult)
+        public void Complete(IAsyncResult asyncResult)
         {
-            GameGlobal.share.chickClientUpdating = false;
+            GameGlobal.share.checkingClientUpdate = false;
 
             try
             {
@@ -130,7 +130,7 @@ namespace GameBox.Utils
                     Window window = currentWindow as Window;
                     window.Dispatcher.Invoke(new Action(() =>
                     {
-                        receiveUpdaetInfo(json);
+                        receiveUpdateInfo(json);
                     }));
                 }
                 else if (currentWindow is System.Windows.Forms.Form)
@@ -138,7 +138,7 @@ namespace GameBox.Utils
                     System.Windows.Forms.Form window = currentWindow as System.Windows.Forms.Form;
                     window.Invoke(new Action(() =>
                     {
-                        receiveUpdaetInfo(json);
+                        receiveUpdateInfo(json);
                     }));
                 }
             }
@@ -159,8 +159,8 @@ namespace GameBox.Utils
                 Window window = currentWindow as Window;
                 window.Dispatcher.Invoke(new Action(() =>
                 {
-                    string messsageStr = System.Windows.Application.Current.FindResource("game_network_err") as string;
-                    GameTipsDialogWindow gTipWindow = new GameTipsDialogWindow(messsageStr);
+                    string messageStr = System.Windows.Application.Current.FindResource("game_network_err") as string;
+                    GameTipsDialogWindow gTipWindow = new GameTipsDialogWindow(messageStr);
                     gTipWindow.Owner = window;
                     gTipWindow.Icon = window.Icon;
                     gTipWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;

@@ -71,7 +71,7 @@ namespace GameBox.UI.Main.From
                 if (e.Button == MouseButtons.Left)
                 {
                     BrowserTabHeader browserTabHeader = this.gamePlayForm.browserTabHeader;
-                    browserTabHeader.removeTabItem(browserTabHeader.seletedTabHeader());
+                    browserTabHeader.removeTabItem(browserTabHeader.selectedTabItem());
                     Close();
                     base.Dispose();
                 }

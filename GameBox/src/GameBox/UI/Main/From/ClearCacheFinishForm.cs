@@ -93,8 +93,8 @@ namespace GameBox.UI.Main.From
             this.reloadButton = new GameBox.UI.Custom.GameButton();
             this.navigationPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.titlePictureBox)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.SuspendLayout();
             // 
@@ -152,9 +152,9 @@ namespace GameBox.UI.Main.From
             this.Controls.SetChildIndex(this.reloadButton, 0);
             this.navigationPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.titlePictureBox)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
 

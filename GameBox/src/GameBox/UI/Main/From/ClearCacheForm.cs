@@ -100,8 +100,8 @@ namespace GameBox.UI.Main.From
             this.msgDetailLabel = new System.Windows.Forms.Label();
             this.navigationPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.titlePictureBox)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.SuspendLayout();
             // 
@@ -174,9 +174,9 @@ namespace GameBox.UI.Main.From
             this.Controls.SetChildIndex(this.msgDetailLabel, 0);
             this.navigationPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.titlePictureBox)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
 

@@ -25,7 +25,7 @@ namespace GameBox.UI.Main.From
         public TabHeader tabHeader;
 
         /** 容器 */
-        private Panel oprationPanel;
+        private Panel operationPanel;
 
         /** 不再提示 */
         private CheckBox remindCheckBox;
@@ -157,7 +157,7 @@ namespace GameBox.UI.Main.From
             // Controls lists direct children only, so the panel's buttons and the navigation
             // controls need their own calls.
             ScreenUtils.autoDirection(Controls);
-            ScreenUtils.autoDirection(oprationPanel.Controls);
+            ScreenUtils.autoDirection(operationPanel.Controls);
             ScreenUtils.autoDirection(new List<Control> { naviCloseButton, titleLabel, titlePictureBox });
         }
 
@@ -172,29 +172,29 @@ namespace GameBox.UI.Main.From
 
         private void InitializeComponent()
         {
-            this.oprationPanel = new Panel();
+            this.operationPanel = new Panel();
             this.cancelButton = new GameButton();
             this.confirmButton = new GameButton();
             this.remindCheckBox = new CheckBox();
             this.msgDetailLabel = new Label();
             this.navigationPanel.SuspendLayout();
             ((ISupportInitialize)(this.titlePictureBox)).BeginInit();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
-            this.oprationPanel.SuspendLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
+            this.operationPanel.SuspendLayout();
             this.SuspendLayout();
             //
-            // oprationPanel
+            // operationPanel
             //
-            this.oprationPanel.BackColor = Color.FromArgb(37, 37, 37);
-            this.oprationPanel.Controls.Add(this.cancelButton);
-            this.oprationPanel.Controls.Add(this.confirmButton);
-            this.oprationPanel.Controls.Add(this.remindCheckBox);
-            this.oprationPanel.Dock = DockStyle.Bottom;
-            this.oprationPanel.Location = new Point(0, 138);
-            this.oprationPanel.Name = "oprationPanel";
-            this.oprationPanel.Size = new Size(398, 40);
-            this.oprationPanel.TabIndex = 4;
+            this.operationPanel.BackColor = Color.FromArgb(37, 37, 37);
+            this.operationPanel.Controls.Add(this.cancelButton);
+            this.operationPanel.Controls.Add(this.confirmButton);
+            this.operationPanel.Controls.Add(this.remindCheckBox);
+            this.operationPanel.Dock = DockStyle.Bottom;
+            this.operationPanel.Location = new Point(0, 138);
+            this.operationPanel.Name = "operationPanel";
+            this.operationPanel.Size = new Size(398, 40);
+            this.operationPanel.TabIndex = 4;
             //
             // cancelButton
             //
@@ -258,18 +258,18 @@ namespace GameBox.UI.Main.From
             this.BackColor = Color.FromArgb(50, 50, 50);
             this.ClientSize = new Size(398, 178);
             this.Controls.Add(this.msgDetailLabel);
-            this.Controls.Add(this.oprationPanel);
+            this.Controls.Add(this.operationPanel);
             this.Name = "ConfirmCloseForm";
             this.Controls.SetChildIndex(this.navigationPanel, 0);
-            this.Controls.SetChildIndex(this.oprationPanel, 0);
+            this.Controls.SetChildIndex(this.operationPanel, 0);
             this.Controls.SetChildIndex(this.msgDetailLabel, 0);
             this.navigationPanel.ResumeLayout(false);
             ((ISupportInitialize)(this.titlePictureBox)).EndInit();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
-            this.oprationPanel.ResumeLayout(false);
-            this.oprationPanel.PerformLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
+            this.operationPanel.ResumeLayout(false);
+            this.operationPanel.PerformLayout();
             this.ResumeLayout(false);
         }
     }

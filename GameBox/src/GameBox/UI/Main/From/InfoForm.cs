@@ -100,8 +100,8 @@ namespace GameBox.UI.Main.From
             this.warningPictureBox = new PictureBox();
             this.navigationPanel.SuspendLayout();
             ((ISupportInitialize)(this.titlePictureBox)).BeginInit();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
             ((ISupportInitialize)(this.warningPictureBox)).BeginInit();
             this.SuspendLayout();
             //
@@ -158,9 +158,9 @@ namespace GameBox.UI.Main.From
             this.Controls.SetChildIndex(this.warningPictureBox, 0);
             this.navigationPanel.ResumeLayout(false);
             ((ISupportInitialize)(this.titlePictureBox)).EndInit();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
             ((ISupportInitialize)(this.warningPictureBox)).EndInit();
             this.ResumeLayout(false);
         }

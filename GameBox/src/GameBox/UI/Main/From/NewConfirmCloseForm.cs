@@ -27,7 +27,7 @@ namespace GameBox.UI.Main.From
         /// </summary>
         public string callback = "";
 
-        private System.Windows.Forms.Panel oprationPanel;
+        private System.Windows.Forms.Panel operationPanel;
         private GameBox.UI.Custom.GameButton confirmButton;
         private GameBox.UI.Custom.GameButton cancelButton;
         private System.Windows.Forms.Label msgDetailLabel;
@@ -85,9 +85,9 @@ namespace GameBox.UI.Main.From
                     // Rewrites the callback field into a call like name('{"data":"…"}'), where
                     // data is "true" passed through Base64Encode.
                     this.callback += "('{0}')";
-                    JObject userJBD = new JObject();
-                    userJBD.Add("data", AccountManage.getInstance().Base64Encode("true"));
-                    this.callback = string.Format(this.callback, JsonConvert.SerializeObject(userJBD));
+                    JObject backdata = new JObject();
+                    backdata.Add("data", AccountManage.getInstance().Base64Encode("true"));
+                    this.callback = string.Format(this.callback, JsonConvert.SerializeObject(backdata));
                     // Runs without waiting for a result; the dialog closes right away.
                     this.browser.GetMainFrame().ExecuteJavaScriptAsync(this.callback);
                     this.Close();
@@ -99,7 +99,7 @@ namespace GameBox.UI.Main.From
             };
             
             ScreenUtils.autoDirection(Controls);
-            ScreenUtils.autoDirection(oprationPanel.Controls);
+            ScreenUtils.autoDirection(operationPanel.Controls);
             ScreenUtils.autoDirection(new List<Control>() { naviCloseButton, titleLabel, titlePictureBox});
 
             // Done after the direction passes so confirm takes cancel's final, possibly mirrored,
@@ -130,27 +130,27 @@ namespace GameBox.UI.Main.From
         /// </summary>
         private void InitializeComponent()
         {
-            this.oprationPanel = new System.Windows.Forms.Panel();
+            this.operationPanel = new System.Windows.Forms.Panel();
             this.cancelButton = new GameBox.UI.Custom.GameButton();
             this.confirmButton = new GameBox.UI.Custom.GameButton();
             this.msgDetailLabel = new System.Windows.Forms.Label();
             this.navigationPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.titlePictureBox)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
-            this.oprationPanel.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
+            this.operationPanel.SuspendLayout();
             this.SuspendLayout();
             // 
-            // oprationPanel
+            // operationPanel
             // 
-            this.oprationPanel.BackColor = System.Drawing.Color.FromArgb(37, 37, 37);
-            this.oprationPanel.Controls.Add(this.cancelButton);
-            this.oprationPanel.Controls.Add(this.confirmButton);
-            this.oprationPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.oprationPanel.Location = new System.Drawing.Point(0, 138);
-            this.oprationPanel.Name = "oprationPanel";
-            this.oprationPanel.Size = new System.Drawing.Size(398, 40);
-            this.oprationPanel.TabIndex = 4;
+            this.operationPanel.BackColor = System.Drawing.Color.FromArgb(37, 37, 37);
+            this.operationPanel.Controls.Add(this.cancelButton);
+            this.operationPanel.Controls.Add(this.confirmButton);
+            this.operationPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.operationPanel.Location = new System.Drawing.Point(0, 138);
+            this.operationPanel.Name = "operationPanel";
+            this.operationPanel.Size = new System.Drawing.Size(398, 40);
+            this.operationPanel.TabIndex = 4;
             // 
             // cancelButton
             // 
@@ -202,17 +202,17 @@ namespace GameBox.UI.Main.From
             this.BackColor = System.Drawing.Color.FromArgb(50, 50, 50);
             this.ClientSize = new System.Drawing.Size(398, 178);
             this.Controls.Add(this.msgDetailLabel);
-            this.Controls.Add(this.oprationPanel);
+            this.Controls.Add(this.operationPanel);
             this.Name = "NewConfirmCloseForm";
             this.Controls.SetChildIndex(this.navigationPanel, 0);
-            this.Controls.SetChildIndex(this.oprationPanel, 0);
+            this.Controls.SetChildIndex(this.operationPanel, 0);
             this.Controls.SetChildIndex(this.msgDetailLabel, 0);
             this.navigationPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.titlePictureBox)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
-            this.oprationPanel.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
+            this.operationPanel.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }

@@ -24,14 +24,14 @@ namespace GameBox.UI.Main.From
 
         private string message;
 
-        private long maxPregressValue = 0;
+        private long maxProgressValue = 0;
 
         private string path;
 
         private bool windowClosed = false;
 
         private Label contentLabel;
-        private Label pregressLabel;
+        private Label progressLabel;
         private ProgressBar progressBar;
         private GameButton downloadButton;
 
@@ -63,37 +63,37 @@ namespace GameBox.UI.Main.From
         {
             contentLabel.Text = message;
             progressBar.Visible = true;
-            pregressLabel.Visible = true;
+            progressLabel.Visible = true;
             downloadButton.title = GameGlobal.localized("game_downloading");
             downloadButton.Enabled = false;
             downloadButton.MouseClick -= download;
             try
             {
-                WebResponse respone = WebRequest.Create(downloadUrl).GetResponse();
-                maxPregressValue = respone.ContentLength;
+                WebResponse response = WebRequest.Create(downloadUrl).GetResponse();
+                maxProgressValue = response.ContentLength;
                 ThreadPool.QueueUserWorkItem(new WaitCallback((obj) =>
                 {
                     try
                     {
-                        using (respone)
-                        using (Stream ftpStream = respone.GetResponseStream())
+                        using (response)
+                        using (Stream responseStream = response.GetResponseStream())
                         using (Stream outputStream = new FileStream(path, FileMode.Create))
                         {
                             byte[] buffer = new byte[1024];
                             long totalBytesRead = 0;
-                            int bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                            int bytesRead = responseStream.Read(buffer, 0, buffer.Length);
                             while (bytesRead > 0 && !windowClosed)
                             {
                                 outputStream.Write(buffer, 0, bytesRead);
                                 totalBytesRead += bytesRead;
                                 // 经由父窗口回到界面线程：本窗口关闭后也不会出错
                                 parentForm.BeginInvoke(new Action<long>(setProgress), totalBytesRead);
-                                bytesRead = ftpStream.Read(buffer, 0, buffer.Length);
+                                bytesRead = responseStream.Read(buffer, 0, buffer.Length);
                             }
-                            if (maxPregressValue < 0 && !windowClosed)
+                            if (maxProgressValue < 0 && !windowClosed)
                             {
                                 // 没有 Content-Length 时下载完才知道大小；排在进度更新之后，安装按钮只开一次
-                                parentForm.BeginInvoke(new Action(() => { maxPregressValue = totalBytesRead; setProgress(totalBytesRead); }));
+                                parentForm.BeginInvoke(new Action(() => { maxProgressValue = totalBytesRead; setProgress(totalBytesRead); }));
                             }
                         }
                     }
@@ -113,12 +113,12 @@ namespace GameBox.UI.Main.From
         private void setProgress(long value)
         {
             if (windowClosed) return;
-            if (maxPregressValue > 0)
+            if (maxProgressValue > 0)
             {
-                progressBar.Value = (int)(value * 100 / maxPregressValue);
-                pregressLabel.Text = string.Format("{0:P}", (double)value / maxPregressValue);
+                progressBar.Value = (int)(value * 100 / maxProgressValue);
+                progressLabel.Text = string.Format("{0:P}", (double)value / maxProgressValue);
             }
-            if (maxPregressValue == value)
+            if (maxProgressValue == value)
             {
                 Activate();
                 downloadButton.title = GameGlobal.localized("install_install_now");
@@ -160,13 +160,13 @@ namespace GameBox.UI.Main.From
         private void InitializeComponent()
         {
             this.contentLabel = new Label();
-            this.pregressLabel = new Label();
+            this.progressLabel = new Label();
             this.progressBar = new ProgressBar();
             this.downloadButton = new GameButton();
             this.navigationPanel.SuspendLayout();
             ((ISupportInitialize)(this.titlePictureBox)).BeginInit();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
             this.SuspendLayout();
             //
             // contentLabel
@@ -177,15 +177,15 @@ namespace GameBox.UI.Main.From
             this.contentLabel.Name = "contentLabel";
             this.contentLabel.Size = new Size(380, 90);
             //
-            // pregressLabel
+            // progressLabel
             //
-            this.pregressLabel.Font = new Font("Microsoft YaHei UI", 9F);
-            this.pregressLabel.ForeColor = Color.White;
-            this.pregressLabel.Location = new Point(300, 150);
-            this.pregressLabel.Name = "pregressLabel";
-            this.pregressLabel.Size = new Size(100, 20);
-            this.pregressLabel.TextAlign = ContentAlignment.MiddleRight;
-            this.pregressLabel.Visible = false;
+            this.progressLabel.Font = new Font("Microsoft YaHei UI", 9F);
+            this.progressLabel.ForeColor = Color.White;
+            this.progressLabel.Location = new Point(300, 150);
+            this.progressLabel.Name = "progressLabel";
+            this.progressLabel.Size = new Size(100, 20);
+            this.progressLabel.TextAlign = ContentAlignment.MiddleRight;
+            this.progressLabel.Visible = false;
             //
             // progressBar
             //
@@ -216,19 +216,19 @@ namespace GameBox.UI.Main.From
             this.ClientSize = new Size(420, 240);
             this.Controls.Add(this.downloadButton);
             this.Controls.Add(this.progressBar);
-            this.Controls.Add(this.pregressLabel);
+            this.Controls.Add(this.progressLabel);
             this.Controls.Add(this.contentLabel);
             this.Name = "UpgradeForm";
             this.Controls.SetChildIndex(this.navigationPanel, 0);
             this.Controls.SetChildIndex(this.contentLabel, 0);
-            this.Controls.SetChildIndex(this.pregressLabel, 0);
+            this.Controls.SetChildIndex(this.progressLabel, 0);
             this.Controls.SetChildIndex(this.progressBar, 0);
             this.Controls.SetChildIndex(this.downloadButton, 0);
             this.navigationPanel.ResumeLayout(false);
             ((ISupportInitialize)(this.titlePictureBox)).EndInit();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
             this.ResumeLayout(false);
         }
     }

@@ -11,7 +11,7 @@ namespace GameBox.UI.Main.From.Base
     public class BaseDialogForm : BaseForm
     {
         protected Panel navigationPanel;
-        protected PictureBox naviBckgroundPictureBox;
+        protected PictureBox naviBackgroundPictureBox;
         protected PictureBox titlePictureBox;
         protected Label titleLabel;
         protected GameButton naviCloseButton;
@@ -29,36 +29,36 @@ namespace GameBox.UI.Main.From.Base
         private void InitializeComponent()
         {
             this.navigationPanel = new Panel();
-            this.naviBckgroundPictureBox = new PictureBox();
+            this.naviBackgroundPictureBox = new PictureBox();
             this.titlePictureBox = new PictureBox();
             this.titleLabel = new Label();
             this.naviCloseButton = new GameButton();
             this.navigationPanel.SuspendLayout();
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).BeginInit();
-            this.naviBckgroundPictureBox.SuspendLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).BeginInit();
+            this.naviBackgroundPictureBox.SuspendLayout();
             ((ISupportInitialize)(this.titlePictureBox)).BeginInit();
             this.SuspendLayout();
             //
             // navigationPanel
             //
-            this.navigationPanel.Controls.Add(this.naviBckgroundPictureBox);
+            this.navigationPanel.Controls.Add(this.naviBackgroundPictureBox);
             this.navigationPanel.Dock = DockStyle.Top;
             this.navigationPanel.Location = new Point(0, 0);
             this.navigationPanel.Name = "navigationPanel";
             this.navigationPanel.Size = new Size(398, 30);
             //
-            // naviBckgroundPictureBox
+            // naviBackgroundPictureBox
             //
-            this.naviBckgroundPictureBox.BackgroundImage = Properties.Resources.dialog_navi_background;
-            this.naviBckgroundPictureBox.BackgroundImageLayout = ImageLayout.Stretch;
-            this.naviBckgroundPictureBox.Controls.Add(this.titlePictureBox);
-            this.naviBckgroundPictureBox.Controls.Add(this.titleLabel);
-            this.naviBckgroundPictureBox.Controls.Add(this.naviCloseButton);
-            this.naviBckgroundPictureBox.Dock = DockStyle.Fill;
-            this.naviBckgroundPictureBox.Location = new Point(0, 0);
-            this.naviBckgroundPictureBox.Name = "naviBckgroundPictureBox";
-            this.naviBckgroundPictureBox.Size = new Size(398, 30);
-            this.naviBckgroundPictureBox.MouseDown += new MouseEventHandler(this.navigation_MouseDown);
+            this.naviBackgroundPictureBox.BackgroundImage = Properties.Resources.dialog_navi_background;
+            this.naviBackgroundPictureBox.BackgroundImageLayout = ImageLayout.Stretch;
+            this.naviBackgroundPictureBox.Controls.Add(this.titlePictureBox);
+            this.naviBackgroundPictureBox.Controls.Add(this.titleLabel);
+            this.naviBackgroundPictureBox.Controls.Add(this.naviCloseButton);
+            this.naviBackgroundPictureBox.Dock = DockStyle.Fill;
+            this.naviBackgroundPictureBox.Location = new Point(0, 0);
+            this.naviBackgroundPictureBox.Name = "naviBackgroundPictureBox";
+            this.naviBackgroundPictureBox.Size = new Size(398, 30);
+            this.naviBackgroundPictureBox.MouseDown += new MouseEventHandler(this.navigation_MouseDown);
             //
             // titlePictureBox
             //
@@ -101,9 +101,9 @@ namespace GameBox.UI.Main.From.Base
             this.Controls.Add(this.navigationPanel);
             this.Name = "BaseDialogForm";
             this.navigationPanel.ResumeLayout(false);
-            ((ISupportInitialize)(this.naviBckgroundPictureBox)).EndInit();
-            this.naviBckgroundPictureBox.ResumeLayout(false);
-            this.naviBckgroundPictureBox.PerformLayout();
+            ((ISupportInitialize)(this.naviBackgroundPictureBox)).EndInit();
+            this.naviBackgroundPictureBox.ResumeLayout(false);
+            this.naviBackgroundPictureBox.PerformLayout();
             ((ISupportInitialize)(this.titlePictureBox)).EndInit();
             this.ResumeLayout(false);
         }
