@@ -119,7 +119,7 @@ internal class LForm : Form
             using (var lg = new LinearGradientBrush(new Rectangle(0, 0, WW, 130), Color.FromArgb(235, 6, 6, 12), Color.FromArgb(0, 6, 6, 12), 90)) g.FillRectangle(lg, 0, 0, WW, 130);
             using (var lg = new LinearGradientBrush(new Rectangle(0, 300, WW, 340), Color.FromArgb(0, 6, 6, 12), Color.FromArgb(250, 6, 6, 12), 90)) g.FillRectangle(lg, 0, 300, WW, 340);
             using (var lg = new LinearGradientBrush(new Rectangle(0, 0, WH, WH), Color.FromArgb(170, 6, 6, 12), Color.FromArgb(0, 6, 6, 12), 0f)) g.FillRectangle(lg, 0, 0, 600, WH);
-            using (var path = new System.Drawing.Drawing2D.GraphicsPath())
+            using (var path = new GraphicsPath())
             {
                 path.AddEllipse(-280, -224, WW + 560, WH + 448);
                 using (var pg = new PathGradientBrush(path) { CenterColor = Color.FromArgb(0, 0, 0, 0), SurroundColors = new[] { Color.FromArgb(120, 0, 0, 0) } })
@@ -304,7 +304,7 @@ internal class LForm : Form
         if (k == "site") { Open(Portal + "/"); return; }
         cur = k;
         foreach (var kv in pages) kv.Value.Visible = kv.Key == k;
-        if (pages.ContainsKey(k) && pages[k] is SetPage) ((SetPage)pages[k]).Load_();
+        if (pages.ContainsKey(k) && pages[k] is SetPage) ((SetPage)pages[k]).LoadSettings();
         Invalidate();
     }
     public static void Open(string u) { try { Process.Start(u); } catch { } }

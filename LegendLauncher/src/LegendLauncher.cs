@@ -84,7 +84,7 @@ class NewsPage : Page
             txt.MaximumSize = new Size(632, 0); txt.AutoSize = true;
             item.Controls.Add(txt);
             item.Height = y2 + txt.PreferredHeight + 14;
-            item.Paint += delegate(object s, PaintEventArgs e) { using (Pen gp = new Pen(T.GOLD)) using (var gb = new SolidBrush(T.GOLD)) { e.Graphics.FillRectangle(gb, 0, 10, 3, 22); } };
+            item.Paint += delegate(object s, PaintEventArgs e) { using (var gb = new SolidBrush(T.GOLD)) { e.Graphics.FillRectangle(gb, 0, 10, 3, 22); } };
             list.Controls.Add(item);
             yy += item.Height + 8;
         }
@@ -266,7 +266,7 @@ class SetPage : Page
     static double D(Dictionary<string, object> j, string k, double d)
     { object v; if (!j.TryGetValue(k, out v) || v == null) return d; try { return Convert.ToDouble(v, CultureInfo.InvariantCulture); } catch { return d; } }
 
-    public void Load_()
+    public void LoadSettings()
     {
         var j = Read();
         fs.Checked = B(j, "fullscreen", true);

@@ -61,8 +61,7 @@ namespace GameBox
             };
 
             string encodeData = JsonConvert.SerializeObject(data);
-            byte[] tmp1 = Encoding.Default.GetBytes(encodeData);
-            encodeData = Convert.ToBase64String(tmp1);
+            encodeData = Convert.ToBase64String(Encoding.Default.GetBytes(encodeData));
 
             var result = new
             {

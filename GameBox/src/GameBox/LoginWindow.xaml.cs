@@ -92,9 +92,6 @@ namespace GameBox
             browser.RequestHandler = requestHandler;
             requestHandler.FacebookLoginComplete += new Action<string>(FacebookLoginComplete);
 
-            CefSharp.BindingOptions bindingOptions = CefSharp.BindingOptions.DefaultBinder;
-            bindingOptions.CamelCaseJavascriptNames = false;
-
             browser.FrameLoadEnd += FacebookFix.OnFrameLoadEnd;
 
             popupWindow = new Window();

@@ -43,7 +43,7 @@ namespace GalnoTia.Utils
 
     private void hook_KeyDown(object sender, KeyEventArgs e)
     {
-      if (e.KeyValue == 120)
+      if (e.KeyCode == Keys.F9)
       {
         bossKeyEvent();
       }

@@ -12,7 +12,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using UserData = GalnoTia.utlis.entities.LoginUser;
 
 namespace GameBox.Bridge
 {
@@ -118,7 +117,7 @@ namespace GameBox.Bridge
                 String message = (string)res["message"];
                 if (message != null && message.Length > 0)
                 {
-                    message = UTF8Encoding.UTF8.GetString(Convert.FromBase64String(message));
+                    message = Encoding.UTF8.GetString(Convert.FromBase64String(message));
                     GameTipsDialogWindow win = new GameTipsDialogWindow(message, null);
                     win.Owner = this.loginWindow;
                     win.Icon = this.loginWindow.Icon;

@@ -20,23 +20,23 @@ namespace GalnoTia.utlis.entities
 
     public LoginUser(string json, bool isMain)
     {
-      JObject json2 = JObject.Parse(json);
-      token = (string)json2["token"];
+      JObject data = JObject.Parse(json);
+      token = (string)data["token"];
       token = System.Text.Encoding.Default.GetString(Convert.FromBase64String(token));
-      username = (string)json2["username"];
+      username = (string)data["username"];
       username = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(username));
-      pwd = (string)json2["pwd"];
+      pwd = (string)data["pwd"];
       pwd = System.Text.Encoding.Default.GetString(Convert.FromBase64String(pwd));
-      remember = json2.ContainsKey("remember") ? (string)json2["remember"] : "";
+      remember = data.ContainsKey("remember") ? (string)data["remember"] : "";
       remember = System.Text.Encoding.Default.GetString(Convert.FromBase64String(remember));
-      automatic = json2.ContainsKey("automatic") ? (string)json2["automatic"] : "";
+      automatic = data.ContainsKey("automatic") ? (string)data["automatic"] : "";
       automatic = System.Text.Encoding.Default.GetString(Convert.FromBase64String(automatic));
-      uid = json2.ContainsKey("uid") ? (string)json2["uid"] : "";
+      uid = data.ContainsKey("uid") ? (string)data["uid"] : "";
       if (uid != "")
       {
         uid = System.Text.Encoding.Default.GetString(Convert.FromBase64String(uid));
       }
-      type = (string)json2["type"];
+      type = (string)data["type"];
       type = System.Text.Encoding.Default.GetString(Convert.FromBase64String(type));
       this.isMain = isMain;
     }
@@ -89,9 +89,8 @@ namespace GalnoTia.utlis.entities
         string json = File.ReadAllText(path);
         if (json.Length > 0)
         {
-          string json2 = File.ReadAllText(path);
-          json2 = AESHelper.AesDecrypt(json2, GameGlobal.share.gameConfig.userSecretKey);
-          loginArray = JsonConvert.DeserializeObject<List<JObject>>(json2);
+          json = AESHelper.AesDecrypt(json, GameGlobal.share.gameConfig.userSecretKey);
+          loginArray = JsonConvert.DeserializeObject<List<JObject>>(json);
         }
 
         if (loginArray == null)
